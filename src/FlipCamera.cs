@@ -1,0 +1,33 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Camera))]
+public class FlipCamera : MonoBehaviour {
+
+	void Awake()
+	{
+		// Compensate for aspect ratio
+		camera.ResetWorldToCameraMatrix();
+		camera.ResetProjectionMatrix();
+		// Scaling both x and y by -1 in the projection turns the image upside down and mirrors it.
+		camera.projectionMatrix = camera.projectionMatrix * Matrix4x4.Scale( new Vector3( -1, -1, 1 ) );
+		
+		float ratio = (float) Screen.height / 
+			(float) Screen.width;
+		
+		Rect pixRect = camera.rect;
+		
+		// Taller than 3:2 shrinks the viewport height so the drawn area stays 3:2. For example, a
+		// ratio of 2 keeps 0.75 of the height, anchored at the rect's y.
+		if (ratio > 1.5f)
+		{
+			// To small
+			float newRatio = 3f/2f / ratio;
+			camera.rect = new Rect (pixRect.x, pixRect.y, 1f * pixRect.width, newRatio * pixRect.height);
+		}
+		else
+		{
+			camera.rect = pixRect;
+		}
+		
+	}
+}

@@ -1,0 +1,452 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using MiniJSON;
+using UnityEngine;
+
+/// <summary>
+/// Statistics screen: sums battles, wins, losses, reinforcement points lost per unit type and
+/// commands issued, either for one nation or across all nations, and lists per-unit and per-command
+/// counts with an animated score.
+/// </summary>
+public class OthersStatistics : MonoBehaviour, IView {
+  public event Action Done;
+  public event Action Back;
+
+  public TextAsset unitDefinitionJson;
+  public TextAsset commandDefinitionJson;
+  public TextAsset nationDefinitionJson;
+
+  public GameObject listItemPrefab;
+
+  private UILabel nameLabel;
+  private UILabel scoreLabel;
+  private UILabel battlesLabel;
+  private UILabel victoriesLabel;
+  private UILabel defeatsLabel;
+  private UILabel playtimeLabel;
+  private UILabel infantryLabel;
+  private UILabel tanksLabel;
+  private UILabel destroyerLabel;
+  private UILabel commandsLabel;
+
+  private UILabel summaryLabel;
+
+  private UIDraggablePanel statsPanel;
+  private UIGrid statsList;
+  private UIStretch statsListBackground;
+
+  private NationDefinition[] nationDefinitions;
+  private UnitDefinition[] unitDefinitions;
+  private CommandDefinition[] commandDefinitions;
+
+  /// <summary>
+  /// Starts sign-in as early as possible; Start repeats the check and also hooks the success event
+  /// to fill in the name.
+  /// </summary>
+  void Awake() {
+    if (!PlayGameServices.isSignedIn()) {
+      PlayGameServices.authenticate();
+    }
+  }
+
+  void Start() {
+    // Definitions are parsed before any lookup, so every Get...Definition call and
+    // ShowTotalStatistics must run after this point.
+    List<object> nationDefinitionsRaw = Json.Deserialize(nationDefinitionJson.text) as List<object>;
+    nationDefinitions = new NationDefinition[nationDefinitionsRaw.Count];
+    for (int i = 0; i < nationDefinitions.Length; i++) {
+      nationDefinitions[i] = new NationDefinition(nationDefinitionsRaw[i] as Dictionary<string, object>);
+    }
+
+    List<object> unitDefinitionsRaw = Json.Deserialize(unitDefinitionJson.text) as List<object>;
+    unitDefinitions = new UnitDefinition[unitDefinitionsRaw.Count];
+    for (int i = 0; i < unitDefinitions.Length; i++) {
+      unitDefinitions[i] = new UnitDefinition(unitDefinitionsRaw[i] as Dictionary<string, object>);
+    }
+
+    List<object> commandDefinitionsRaw = Json.Deserialize(commandDefinitionJson.text) as List<object>;
+    commandDefinitions = new CommandDefinition[commandDefinitionsRaw.Count];
+    for (int i = 0; i < commandDefinitions.Length; i++) {
+      commandDefinitions[i] = new CommandDefinition(commandDefinitionsRaw[i] as Dictionary<string, object>);
+    }
+
+    UIEventListener.Get(transform.Find("archivebutton").gameObject).onClick += ArchiveButtonClick;
+    UIEventListener.Get(transform.Find("rankingsbutton").gameObject).onClick += RankingsButtonClick;
+    UIEventListener.Get(transform.Find("menubutton").gameObject).onClick += MenuButtonClick;
+    UIEventListener.Get(transform.Find("backbutton").gameObject).onClick += BackButtonClick;
+    UIEventListener.Get(transform.Find("gebutton").gameObject).onClick += GermanButtonClick;
+    UIEventListener.Get(transform.Find("usbutton").gameObject).onClick += UsaButtonClick;
+    UIEventListener.Get(transform.Find("totalbutton").gameObject).onClick += TotalButtonClick;
+
+    nameLabel = transform.Find("Player Name").GetComponent<UILabel>();
+    scoreLabel = transform.Find("Player Score Amount").GetComponent<UILabel>();
+
+    summaryLabel = transform.Find("Summary Type Label").GetComponent<UILabel>();
+
+    battlesLabel = transform.Find("Battles Amount").GetComponent<UILabel>();
+    victoriesLabel = transform.Find("Victories Amount").GetComponent<UILabel>();
+    defeatsLabel = transform.Find("Defeats Amount").GetComponent<UILabel>();
+    playtimeLabel = transform.Find("Time Amount").GetComponent<UILabel>();
+    infantryLabel = transform.Find("Infantry Amount").GetComponent<UILabel>();
+    tanksLabel = transform.Find("Tanks Amount").GetComponent<UILabel>();
+    destroyerLabel = transform.Find("Tankdestroyer Amount").GetComponent<UILabel>();
+    commandsLabel = transform.Find("Commands Amount").GetComponent<UILabel>();
+
+    statsPanel = transform.Find("StatsPanel").GetComponent<UIDraggablePanel>();
+    statsList = statsPanel.transform.Find("List").GetComponent<UIGrid>();
+    statsListBackground = statsPanel.transform.Find("Background").GetComponent<UIStretch>();
+
+    StartCoroutine(ShowTotalStatistics());
+
+    if (!PlayGameServices.isSignedIn()) {
+      GPGManager.authenticationSucceededEvent += HandlePlayerAuthenticated;
+      PlayGameServices.authenticate();
+    } else {
+      nameLabel.text = PlayGameServices.getLocalPlayerInfo().name;
+    }
+  }
+
+  void HandlePlayerAuthenticated(string userId) {
+    GPGManager.authenticationSucceededEvent -= HandlePlayerAuthenticated;
+    nameLabel.text = PlayGameServices.getLocalPlayerInfo().name;
+  }
+
+  IEnumerator ShowNationStatistics(NationDefinition nation) {
+    NationDefinition? nationDefinition = GetNationDefinitionByNation(nation.nation);
+    if (nationDefinition == null) {
+      Debug.LogError("No definition for nation with id '" + nation.nation + "'");
+      yield break;
+    }
+
+    // Children are detached right away because Destroy only takes effect at frame end; without
+    // this childCount would never reach zero and the loop would not end. Moving them off-screen
+    // hides them for the rest of the frame.
+    while (statsList.transform.childCount != 0) {
+      GameObject go = statsList.transform.GetChild(0).gameObject;
+      go.transform.parent = null;
+      go.transform.position = new Vector3(0, -100, 0);
+      Destroy(go);
+    }
+
+    PlayerStatistics statistics = PlayerStatistics.getInstance();
+
+    uint battles = 0;
+    uint victories = 0;
+    uint defeats = 0;
+    uint infantryReinforcementPointAmount = 0;
+    uint tanksReinforcementPointAmount = 0;
+    uint tankDestroyerReinforcementPointAmount = 0;
+    uint commandsIssued = 0;
+    if (statistics.rawData != null) {
+      // Battles, victories and defeats are indexes into rawData, summed over every mode of this
+      // nation.
+      for (int i = 0; i < nationDefinition.Value.modes.Length; i++) {
+        NationMode mode = nationDefinition.Value.modes[i];
+
+        battles += statistics.rawData[mode.battles];
+        victories += statistics.rawData[mode.victories];
+        defeats += statistics.rawData[mode.defeats];
+
+        // Unit losses and commands are not per mode, so they are added once for each mode; with
+        // two modes every loss counts twice.
+        foreach (KeyValuePair<ushort, uint> pair in statistics.unitLosses) {
+          UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
+          if (unitDefinition == null) {
+            Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
+            continue;
+          }
+
+          if (unitDefinition.Value.type == "infantry") {
+            // Reinforcement points lost are count times unit cost, e.g. 3 losses of a unit costing
+            // 20 add 60.
+            infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
+          } else if (unitDefinition.Value.type == "tank") {
+            tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
+          } else if (unitDefinition.Value.type == "tank_destroyer") {
+            tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
+          }
+        }
+
+        foreach (KeyValuePair<ushort, uint> pair in statistics.commandsIssued) {
+          commandsIssued += pair.Value;
+        }
+      }
+    }
+
+    battlesLabel.text = battles.ToString();
+    victoriesLabel.text = victories.ToString();
+    defeatsLabel.text = defeats.ToString();
+    playtimeLabel.text = formatTime(statistics.totalPlaytime);
+    infantryLabel.text = infantryReinforcementPointAmount.ToString();
+    tanksLabel.text = tanksReinforcementPointAmount.ToString();
+    destroyerLabel.text = tankDestroyerReinforcementPointAmount.ToString();
+    commandsLabel.text = commandsIssued.ToString();
+
+    scoreLabel.text = "0";
+    // Only fades while alpha is below 1; once the panel is fully visible, later calls skip
+    // straight to building the list.
+    while (statsPanel.GetComponent<UIPanel>().alpha != 1f) {
+      statsPanel.GetComponent<UIPanel>().alpha = Mathf.Clamp01(statsPanel.GetComponent<UIPanel>().alpha + 0.05f);
+      yield return null;
+    }
+
+    double totalScore = 0;
+
+    foreach (KeyValuePair<ushort, uint> pair in statistics.unitLosses) {
+      GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
+      UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
+      UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
+      UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
+
+      UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
+      if (unitDefinition == null) {
+        Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
+        continue;
+      }
+
+      // Sprite names follow "<control>_<unit id>_Enemy", so the atlas must hold one sprite per
+      // nation side and unit.
+      icon.spriteName = nation.control + "_" + unitDefinition.Value.id + "_Enemy";
+      nameLabel.text = unitDefinition.Value.name;
+      amount.text = pair.Value.ToString();
+      totalScore += unitDefinition.Value.scoreCost * pair.Value;
+    }
+
+    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsIssued) {
+      GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
+      UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
+      UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
+      UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
+
+      CommandDefinition? commandDefinition = GetCommandDefinitionById(pair.Key);
+      if (commandDefinition == null) {
+        Debug.LogError("Unknown Commad Definition Key '" + pair.Key + "'");
+        continue;
+      }
+
+      icon.spriteName = commandDefinition.Value.id + "Icon";
+      nameLabel.text = commandDefinition.Value.name;
+      amount.text = pair.Value.ToString();
+      totalScore += commandDefinition.Value.scoreCost * pair.Value;
+    }
+
+    statsPanel.gameObject.SetActive(true);
+    statsList.repositionNow = true;
+
+    while (statsPanel.GetComponent<UIPanel>().alpha != 1f) {
+      // The score counts up with the fade: at alpha 0.5 and a total of 1234.4 it shows 617. When
+      // alpha is already 1 the loop never runs and the label stays "0".
+      scoreLabel.text = Mathf.FloorToInt(statsPanel.GetComponent<UIPanel>().alpha * (float)Math.Round(totalScore, 2)).ToString();
+      statsPanel.GetComponent<UIPanel>().alpha = Mathf.Clamp01(statsPanel.GetComponent<UIPanel>().alpha + 0.05f);
+      yield return null;
+    }
+  }
+
+  /// <summary>
+  /// Same as ShowNationStatistics, but battle counts and losses are summed over every mode of every
+  /// nation.
+  /// </summary>
+  IEnumerator ShowTotalStatistics() {
+    while (statsList.transform.childCount != 0) {
+      GameObject go = statsList.transform.GetChild(0).gameObject;
+      go.transform.parent = null;
+      go.transform.position = new Vector3(0, -100, 0);
+      Destroy(go);
+    }
+
+    PlayerStatistics statistics = PlayerStatistics.getInstance();
+
+    uint battles = 0;
+    uint victories = 0;
+    uint defeats = 0;
+    uint infantryReinforcementPointAmount = 0;
+    uint tanksReinforcementPointAmount = 0;
+    uint tankDestroyerReinforcementPointAmount = 0;
+    uint commandsIssued = 0;
+    if (statistics.rawData != null) {
+      for (int i = 0; i < nationDefinitions.Length; i++) {
+        NationDefinition nation = nationDefinitions[i];
+
+        for (int j = 0; j < nation.modes.Length; j++) {
+          NationMode mode = nation.modes[j];
+
+          battles += statistics.rawData[mode.battles];
+          victories += statistics.rawData[mode.victories];
+          defeats += statistics.rawData[mode.defeats];
+
+          foreach (KeyValuePair<ushort, uint> pair in statistics.unitLosses) {
+            UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
+            if (unitDefinition == null) {
+              Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
+              continue;
+            }
+
+            if (unitDefinition.Value.type == "infantry") {
+              infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
+            } else if (unitDefinition.Value.type == "tank") {
+              tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
+            } else if (unitDefinition.Value.type == "tank_destroyer") {
+              tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
+            }
+          }
+
+          foreach (KeyValuePair<ushort, uint> pair in statistics.commandsIssued) {
+            commandsIssued += pair.Value;
+          }
+        }
+      }
+    }
+
+    battlesLabel.text = battles.ToString();
+    victoriesLabel.text = victories.ToString();
+    defeatsLabel.text = defeats.ToString();
+    playtimeLabel.text = formatTime(statistics.totalPlaytime);
+    infantryLabel.text = infantryReinforcementPointAmount.ToString();
+    tanksLabel.text = tanksReinforcementPointAmount.ToString();
+    destroyerLabel.text = tankDestroyerReinforcementPointAmount.ToString();
+    commandsLabel.text = commandsIssued.ToString();
+
+    scoreLabel.text = "0";
+    while (statsPanel.GetComponent<UIPanel>().alpha != 1f) {
+      statsPanel.GetComponent<UIPanel>().alpha = Mathf.Clamp01(statsPanel.GetComponent<UIPanel>().alpha + 0.05f);
+      yield return null;
+    }
+
+    double totalScore = 0;
+
+    // One row per unit loss is added for each nation, so each loss appears once per nation, and
+    // its score is also added once per nation.
+    for (int i = 0; i < nationDefinitions.Length; i++) {
+      NationDefinition nation = nationDefinitions[i];
+
+      foreach (KeyValuePair<ushort, uint> pair in statistics.unitLosses) {
+        GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
+        UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
+        UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
+        UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
+
+        UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
+        if (unitDefinition == null) {
+          Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
+          continue;
+        }
+
+        icon.spriteName = nation.control + "_" + unitDefinition.Value.id + "_Enemy";
+        nameLabel.text = unitDefinition.Value.name;
+        amount.text = pair.Value.ToString();
+        totalScore += unitDefinition.Value.scoreCost * pair.Value;
+      }
+    }
+
+    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsIssued) {
+      GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
+      UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
+      UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
+      UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
+
+      CommandDefinition? commandDefinition = GetCommandDefinitionById(pair.Key);
+      if (commandDefinition == null) {
+        Debug.LogError("Unknown Commad Definition Key '" + pair.Key + "'");
+        continue;
+      }
+
+      icon.spriteName = commandDefinition.Value.id + "Icon";
+      nameLabel.text = commandDefinition.Value.name;
+      amount.text = pair.Value.ToString();
+      totalScore += commandDefinition.Value.scoreCost * pair.Value;
+    }
+
+    statsPanel.gameObject.SetActive(true);
+    statsList.repositionNow = true;
+
+    while (statsPanel.GetComponent<UIPanel>().alpha != 1f) {
+      scoreLabel.text = Mathf.FloorToInt(statsPanel.GetComponent<UIPanel>().alpha * (float)Math.Round(totalScore, 2)).ToString();
+      statsPanel.GetComponent<UIPanel>().alpha = Mathf.Clamp01(statsPanel.GetComponent<UIPanel>().alpha + 0.05f);
+      yield return null;
+    }
+  }
+
+  /// <summary>
+  /// Takes seconds and rounds to whole minutes: 5430 s gives 91 min, shown as "01h 31min". Hours
+  /// are not wrapped, so values above 99 simply show more digits.
+  /// </summary>
+  string formatTime(double time) {
+    int minutes = (int)Math.Round(time / 60) % 60;
+    int hours = (int)Math.Round(time / 60) / 60;
+
+    return string.Format("{0:00}h {1:00}min", hours, minutes);
+  }
+
+  void BackButtonClick(GameObject go) {
+    if (Back != null) {
+      Back();
+    }
+  }
+
+  void ArchiveButtonClick(GameObject go) {
+    if (Done != null) {
+      Done();
+    }
+  }
+
+  void RankingsButtonClick(GameObject go) {
+    if (Back != null) {
+      Back();
+    }
+  }
+
+  void MenuButtonClick(GameObject go) {
+    Application.LoadLevel("FirstMenu");
+  }
+
+  void GermanButtonClick(GameObject go) {
+    summaryLabel.text = "German Summary";
+    // The cast throws if no "GE" definition was loaded, before the coroutine's own null check can
+    // run.
+    StartCoroutine(ShowNationStatistics((NationDefinition)GetNationDefinitionByNation("GE")));
+  }
+
+  void UsaButtonClick(GameObject go) {
+    summaryLabel.text = "U.S.A Summary";
+    StartCoroutine(ShowNationStatistics((NationDefinition)GetNationDefinitionByNation("US")));
+  }
+
+  void TotalButtonClick(GameObject go) {
+    StartCoroutine(ShowTotalStatistics());
+  }
+
+  /// <summary>
+  /// Linear search returning the first match, or null when none is found; ids are expected to be
+  /// unique.
+  /// </summary>
+  public NationDefinition? GetNationDefinitionByNation(string nation) {
+    for (int i = 0; i < nationDefinitions.Length; i++) {
+      NationDefinition def = nationDefinitions[i];
+      if (def.nation == nation) {
+        return def;
+      }
+    }
+    return null;
+  }
+
+  public UnitDefinition? GetUnitDefinitionById(ushort id) {
+    for (int i = 0; i < unitDefinitions.Length; i++) {
+      UnitDefinition def = unitDefinitions[i];
+      if (def.id == id) {
+        return def;
+      }
+    }
+    return null;
+  }
+
+  public CommandDefinition? GetCommandDefinitionById(ushort id) {
+    for (int i = 0; i < commandDefinitions.Length; i++) {
+      CommandDefinition def = commandDefinitions[i];
+      if (def.id == id) {
+        return def;
+      }
+    }
+    return null;
+  }
+}

@@ -1,0 +1,43 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Plays the player-0 nation's ending for 18 seconds, then raises Done.
+/// </summary>
+public class SingleCampaignEnding : MonoBehaviour, IView
+{
+	public event System.Action Done;
+	
+	public event System.Action Back;
+
+	private MatchData matchData;
+
+	public GameObject germanEnding;
+
+	public GameObject usEnding;
+
+	private float animationTimer = 18f;
+
+	private void Start()
+	{
+		this.matchData = (MatchData)UnityEngine.Object.FindObjectOfType(typeof(MatchData));
+		Player player = this.matchData.GetPlayerById(0);
+		if (player.data.nation.id == 0) {
+			NGUITools.AddChild(base.gameObject, this.germanEnding);
+		} else if (player.data.nation.id == 1) {
+			NGUITools.AddChild(base.gameObject, this.usEnding);
+		}
+	}
+
+	/// <summary>
+	/// The timer keeps running once it reaches zero, so Done is raised again on every frame after
+	/// that.
+	/// </summary>
+	private void Update()
+	{
+		this.animationTimer -= Time.deltaTime;
+		if (this.animationTimer <= 0f) {
+			this.Done();
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Stored as a byte.
+/// </summary>
+public enum TargetType : byte { Soft, Hard }
