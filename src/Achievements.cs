@@ -542,7 +542,7 @@ public class Achievements : MonoBehaviour
 		}
 
 		// Only the first local human player is checked; the break skips any later players.
-		if(matchData.gameMode == GameMode.Online || matchData.gameMode == GameMode.Solo || matchData.gameMode == GameMode.SingleCampaign)
+		if(matchData.gameMode == GameMode.Online || matchData.gameMode == GameMode.Single || matchData.gameMode == GameMode.SingleCampaign)
 		{
             for(int index = 0; index < matchData.Players.Length; index++)
             {

@@ -211,7 +211,7 @@ public class GameController : MonoBehaviour
 
 			if (matchData.gameMode == GameMode.SingleCampaign) {
 				eventData.Add ("Difficulty", PlayerPrefs.HasKey ("hardCampaign") ? "Veteran" : "Rookie");
-			} else if (matchData.gameMode == GameMode.SingleBattle) {
+			} else if (matchData.gameMode == GameMode.Single) {
 				eventData.Add ("Difficulty", PlayerPrefs.HasKey ("hardSingle") ? "Veteran" : "Rookie");
 			}   
 
@@ -366,7 +366,7 @@ public class GameController : MonoBehaviour
 			} else if (command.Header == PacketType.CmdCommand || command.Header == PacketType.CollectibleCommand) {
 				HandleCmdCommand ((CmdCommand)command, player);
 			} else if (command.Header == PacketType.UnitState) {
-				var state = command as UnitState;
+				var state = (UnitState)command;
 				var unit = GetUnitById (state.id);
 				
 				if (unit != null) {
@@ -541,7 +541,7 @@ public class GameController : MonoBehaviour
 			}
     
 			metaData.Add("gameMode", "Same device duel");
-		} else if (matchData.gameMode == GameMode.SingleBattle) {
+		} else if (matchData.gameMode == GameMode.Single) {
 			foreach (var playerId in communication.getPlayerIds()) {
 				var player = matchData.GetPlayerById (playerId);
 				

@@ -183,7 +183,7 @@ public class GameLoop: MonoBehaviour {
 		{
 			matchData.mapDirection = horizontal ? MapDirection.East : MapDirection.North;
 		}
-		else if (matchData.gameMode == GameMode.SingleCampaign || matchData.gameMode == GameMode.OnlineSinglePlayer)
+		else if (matchData.gameMode == GameMode.SingleCampaign || matchData.gameMode == GameMode.Single)
 		{
 			matchData.mapDirection = (playerSelections[0].nation == 0) ? MapDirection.East : MapDirection.North;
 		}
@@ -207,7 +207,7 @@ public class GameLoop: MonoBehaviour {
 			matchData.CurrentMapDefinition.battlepoints = 10;
 		}
 	
-		if(matchSetup.gameMode == GameMode.OnlineSinglePlayer)
+		if(matchSetup.gameMode == GameMode.Single)
 		{
 			if(PlayerPrefs.HasKey("Tutorial"))
 			{

@@ -140,7 +140,7 @@ public class GooglePlayGameServicesComm : MonoBehaviour, ICommunication
         PacketType header = (PacketType)bytes[0];
         int pos = sizeof(byte);
 
-        if (header == PacketType.PingPong)
+        if (header == PacketType.Ping)
         {
         	bytes[0] = (byte) PacketType.Pong;
         	sendRawBytes(bytes);
@@ -358,6 +358,7 @@ public class GooglePlayGameServicesComm : MonoBehaviour, ICommunication
     public void measurePing(byte playerId)
     {
         PingPong pingMsg = new PingPong();
+        pingMsg.header = PacketType.Ping;
         pingMsg.player = playerId;
         pingMsg.time = DateTime.Now.Ticks;
 		txPacket(pingMsg);		

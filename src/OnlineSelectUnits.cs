@@ -421,7 +421,7 @@ public class OnlineSelectUnits : MonoBehaviour, IView
 	/// Returns false when either lookup fails.
 	/// </summary>
 	public bool GetAchievementByIdentifier(String identifier, out GPGAchievementMetadata gpgAchievement){
-		AchievementDefinition achievementDefinition = null;
+		AchievementDefinition achievementDefinition;
 		if(!this.GetAchievementDefinitionByIdentifier(identifier,out achievementDefinition)){
 			gpgAchievement = null;
 			return false;

@@ -5,9 +5,9 @@ using MiniJSON;
 using UnityEngine;
 
 /// <summary>
-/// Statistics screen: sums battles, wins, losses, reinforcement points lost per unit type and
-/// commands issued, either for one nation or across all nations, and lists per-unit and per-command
-/// counts with an animated score.
+/// Statistics screen: shows the battles, wins, losses, battle points won per enemy unit type and
+/// commands issued that OnlineSummary saved, either for one nation or across all nations, and lists
+/// per-unit and per-command counts with an animated score.
 /// </summary>
 public class OthersStatistics : MonoBehaviour, IView {
   public event Action Done;
@@ -129,55 +129,41 @@ public class OthersStatistics : MonoBehaviour, IView {
       Destroy(go);
     }
 
-    PlayerStatistics statistics = PlayerStatistics.getInstance();
+    PlayerStatistics statistics = LoadStatistics(nationDefinition.Value);
 
-    uint battles = 0;
-    uint victories = 0;
-    uint defeats = 0;
+    uint battles = statistics.battles;
+    uint victories = statistics.wins;
+    uint defeats = statistics.losses;
     uint infantryReinforcementPointAmount = 0;
     uint tanksReinforcementPointAmount = 0;
     uint tankDestroyerReinforcementPointAmount = 0;
     uint commandsIssued = 0;
-    if (statistics.rawData != null) {
-      // Battles, victories and defeats are indexes into rawData, summed over every mode of this
-      // nation.
-      for (int i = 0; i < nationDefinition.Value.modes.Length; i++) {
-        NationMode mode = nationDefinition.Value.modes[i];
-
-        battles += statistics.rawData[mode.battles];
-        victories += statistics.rawData[mode.victories];
-        defeats += statistics.rawData[mode.defeats];
-
-        // Unit losses and commands are not per mode, so they are added once for each mode; with
-        // two modes every loss counts twice.
-        foreach (KeyValuePair<ushort, uint> pair in statistics.unitLosses) {
-          UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
-          if (unitDefinition == null) {
-            Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
-            continue;
-          }
-
-          if (unitDefinition.Value.type == "infantry") {
-            // Reinforcement points lost are count times unit cost, e.g. 3 losses of a unit costing
-            // 20 add 60.
-            infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
-          } else if (unitDefinition.Value.type == "tank") {
-            tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
-          } else if (unitDefinition.Value.type == "tank_destroyer") {
-            tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
-          }
-        }
-
-        foreach (KeyValuePair<ushort, uint> pair in statistics.commandsIssued) {
-          commandsIssued += pair.Value;
-        }
+    // Battle points won per kind of enemy unit destroyed: count times the unit's battle points,
+    // e.g. 3 kills of a unit worth 20 add 60.
+    foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
+      UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
+      if (unitDefinition == null) {
+        Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
+        continue;
       }
+
+      if (unitDefinition.Value.type == "Infantry" || unitDefinition.Value.type == "Stationary") {
+        infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      } else if (unitDefinition.Value.typename.IndexOf("destroyer", StringComparison.OrdinalIgnoreCase) < 0) {
+        tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      } else {
+        tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      }
+    }
+
+    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
+      commandsIssued += pair.Value;
     }
 
     battlesLabel.text = battles.ToString();
     victoriesLabel.text = victories.ToString();
     defeatsLabel.text = defeats.ToString();
-    playtimeLabel.text = formatTime(statistics.totalPlaytime);
+    playtimeLabel.text = formatTime(statistics.timeplayed);
     infantryLabel.text = infantryReinforcementPointAmount.ToString();
     tanksLabel.text = tanksReinforcementPointAmount.ToString();
     destroyerLabel.text = tankDestroyerReinforcementPointAmount.ToString();
@@ -191,9 +177,9 @@ public class OthersStatistics : MonoBehaviour, IView {
       yield return null;
     }
 
-    double totalScore = 0;
+    double totalScore = statistics.battlepoints;
 
-    foreach (KeyValuePair<ushort, uint> pair in statistics.unitLosses) {
+    foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
       GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
       UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
       UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
@@ -205,15 +191,12 @@ public class OthersStatistics : MonoBehaviour, IView {
         continue;
       }
 
-      // Sprite names follow "<control>_<unit id>_Enemy", so the atlas must hold one sprite per
-      // nation side and unit.
-      icon.spriteName = nation.control + "_" + unitDefinition.Value.id + "_Enemy";
+      icon.spriteName = "Unit Icons/" + unitDefinition.Value.prefab;
       nameLabel.text = unitDefinition.Value.name;
       amount.text = pair.Value.ToString();
-      totalScore += unitDefinition.Value.scoreCost * pair.Value;
     }
 
-    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsIssued) {
+    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
       GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
       UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
       UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
@@ -225,10 +208,9 @@ public class OthersStatistics : MonoBehaviour, IView {
         continue;
       }
 
-      icon.spriteName = commandDefinition.Value.id + "Icon";
+      icon.spriteName = "Command Icons/" + commandDefinition.Value.prefab;
       nameLabel.text = commandDefinition.Value.name;
       amount.text = pair.Value.ToString();
-      totalScore += commandDefinition.Value.scoreCost * pair.Value;
     }
 
     statsPanel.gameObject.SetActive(true);
@@ -236,16 +218,16 @@ public class OthersStatistics : MonoBehaviour, IView {
 
     while (statsPanel.GetComponent<UIPanel>().alpha != 1f) {
       // The score counts up with the fade: at alpha 0.5 and a total of 1234.4 it shows 617. When
-      // alpha is already 1 the loop never runs and the label stays "0".
+      // alpha is already 1 the loop never runs and the line below shows the total.
       scoreLabel.text = Mathf.FloorToInt(statsPanel.GetComponent<UIPanel>().alpha * (float)Math.Round(totalScore, 2)).ToString();
       statsPanel.GetComponent<UIPanel>().alpha = Mathf.Clamp01(statsPanel.GetComponent<UIPanel>().alpha + 0.05f);
       yield return null;
     }
+    scoreLabel.text = Mathf.FloorToInt((float)Math.Round(totalScore, 2)).ToString();
   }
 
   /// <summary>
-  /// Same as ShowNationStatistics, but battle counts and losses are summed over every mode of every
-  /// nation.
+  /// Same as ShowNationStatistics, but summed over every nation.
   /// </summary>
   IEnumerator ShowTotalStatistics() {
     while (statsList.transform.childCount != 0) {
@@ -255,53 +237,41 @@ public class OthersStatistics : MonoBehaviour, IView {
       Destroy(go);
     }
 
-    PlayerStatistics statistics = PlayerStatistics.getInstance();
+    PlayerStatistics statistics = LoadStatistics(nationDefinitions);
 
-    uint battles = 0;
-    uint victories = 0;
-    uint defeats = 0;
+    uint battles = statistics.battles;
+    uint victories = statistics.wins;
+    uint defeats = statistics.losses;
     uint infantryReinforcementPointAmount = 0;
     uint tanksReinforcementPointAmount = 0;
     uint tankDestroyerReinforcementPointAmount = 0;
     uint commandsIssued = 0;
-    if (statistics.rawData != null) {
-      for (int i = 0; i < nationDefinitions.Length; i++) {
-        NationDefinition nation = nationDefinitions[i];
-
-        for (int j = 0; j < nation.modes.Length; j++) {
-          NationMode mode = nation.modes[j];
-
-          battles += statistics.rawData[mode.battles];
-          victories += statistics.rawData[mode.victories];
-          defeats += statistics.rawData[mode.defeats];
-
-          foreach (KeyValuePair<ushort, uint> pair in statistics.unitLosses) {
-            UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
-            if (unitDefinition == null) {
-              Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
-              continue;
-            }
-
-            if (unitDefinition.Value.type == "infantry") {
-              infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
-            } else if (unitDefinition.Value.type == "tank") {
-              tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
-            } else if (unitDefinition.Value.type == "tank_destroyer") {
-              tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.reinforcementPointCost;
-            }
-          }
-
-          foreach (KeyValuePair<ushort, uint> pair in statistics.commandsIssued) {
-            commandsIssued += pair.Value;
-          }
-        }
+    // Battle points won per kind of enemy unit destroyed: count times the unit's battle points,
+    // e.g. 3 kills of a unit worth 20 add 60.
+    foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
+      UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
+      if (unitDefinition == null) {
+        Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
+        continue;
       }
+
+      if (unitDefinition.Value.type == "Infantry" || unitDefinition.Value.type == "Stationary") {
+        infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      } else if (unitDefinition.Value.typename.IndexOf("destroyer", StringComparison.OrdinalIgnoreCase) < 0) {
+        tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      } else {
+        tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      }
+    }
+
+    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
+      commandsIssued += pair.Value;
     }
 
     battlesLabel.text = battles.ToString();
     victoriesLabel.text = victories.ToString();
     defeatsLabel.text = defeats.ToString();
-    playtimeLabel.text = formatTime(statistics.totalPlaytime);
+    playtimeLabel.text = formatTime(statistics.timeplayed);
     infantryLabel.text = infantryReinforcementPointAmount.ToString();
     tanksLabel.text = tanksReinforcementPointAmount.ToString();
     destroyerLabel.text = tankDestroyerReinforcementPointAmount.ToString();
@@ -313,14 +283,13 @@ public class OthersStatistics : MonoBehaviour, IView {
       yield return null;
     }
 
-    double totalScore = 0;
+    double totalScore = statistics.battlepoints;
 
-    // One row per unit loss is added for each nation, so each loss appears once per nation, and
-    // its score is also added once per nation.
+    // One row per unit each nation destroyed; a unit id belongs to one side, so no row repeats.
     for (int i = 0; i < nationDefinitions.Length; i++) {
       NationDefinition nation = nationDefinitions[i];
 
-      foreach (KeyValuePair<ushort, uint> pair in statistics.unitLosses) {
+      foreach (KeyValuePair<ushort, uint> pair in LoadStatistics(nation).unitsDestroyed) {
         GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
         UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
         UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
@@ -332,14 +301,13 @@ public class OthersStatistics : MonoBehaviour, IView {
           continue;
         }
 
-        icon.spriteName = nation.control + "_" + unitDefinition.Value.id + "_Enemy";
+        icon.spriteName = "Unit Icons/" + unitDefinition.Value.prefab;
         nameLabel.text = unitDefinition.Value.name;
         amount.text = pair.Value.ToString();
-        totalScore += unitDefinition.Value.scoreCost * pair.Value;
       }
     }
 
-    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsIssued) {
+    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
       GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
       UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
       UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
@@ -351,10 +319,9 @@ public class OthersStatistics : MonoBehaviour, IView {
         continue;
       }
 
-      icon.spriteName = commandDefinition.Value.id + "Icon";
+      icon.spriteName = "Command Icons/" + commandDefinition.Value.prefab;
       nameLabel.text = commandDefinition.Value.name;
       amount.text = pair.Value.ToString();
-      totalScore += commandDefinition.Value.scoreCost * pair.Value;
     }
 
     statsPanel.gameObject.SetActive(true);
@@ -365,6 +332,7 @@ public class OthersStatistics : MonoBehaviour, IView {
       statsPanel.GetComponent<UIPanel>().alpha = Mathf.Clamp01(statsPanel.GetComponent<UIPanel>().alpha + 0.05f);
       yield return null;
     }
+    scoreLabel.text = Mathf.FloorToInt((float)Math.Round(totalScore, 2)).ToString();
   }
 
   /// <summary>
@@ -414,6 +382,31 @@ public class OthersStatistics : MonoBehaviour, IView {
 
   void TotalButtonClick(GameObject go) {
     StartCoroutine(ShowTotalStatistics());
+  }
+
+  // The statistics OnlineSummary saved for these nations (one file each), summed.
+  PlayerStatistics LoadStatistics(params NationDefinition[] nations) {
+    PlayerStatistics sum = new PlayerStatistics(default(NationDefinition));
+    foreach (NationDefinition nation in nations) {
+      PlayerStatistics saved = new PlayerStatistics(nation);
+      saved.load();
+      sum.battlepoints += saved.battlepoints;
+      sum.battles += saved.battles;
+      sum.wins += saved.wins;
+      sum.losses += saved.losses;
+      sum.timeplayed += saved.timeplayed;
+      AddCounts(sum.unitsDestroyed, saved.unitsDestroyed);
+      AddCounts(sum.commandsDeployed, saved.commandsDeployed);
+    }
+    return sum;
+  }
+
+  void AddCounts(Dictionary<ushort, uint> sum, Dictionary<ushort, uint> counts) {
+    foreach (KeyValuePair<ushort, uint> pair in counts) {
+      uint amount;
+      sum.TryGetValue(pair.Key, out amount);
+      sum[pair.Key] = amount + pair.Value;
+    }
   }
 
   /// <summary>

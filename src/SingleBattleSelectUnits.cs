@@ -69,7 +69,7 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 		this.buttonBG.color = Color.gray;
 		// Hard difficulty only applies in single-player mode, and only the key's presence matters,
 		// not its stored value.
-		this.isHardDifficulty = (this.matchSetup.gameMode == MatchSetup.GameMode.SinglePlayer && PlayerPrefs.HasKey("hardSingle"));
+		this.isHardDifficulty = (this.matchSetup.gameMode == GameMode.Single && PlayerPrefs.HasKey("hardSingle"));
 		foreach (LocalPlayerSetup player in this.matchSetup.localPlayers) {
 			this.SetupUI(player);
 		}

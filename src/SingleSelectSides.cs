@@ -42,7 +42,7 @@ public class SingleSelectSides : MonoBehaviour, IView {
 		hardButton.radioButtonRoot = overwriteSelector;
 		// Campaign and single play keep separate hard flags; the key exists only while hard is
 		// chosen.
-		string difficultyKey = matchSetup.gameMode == GameMode.SinglePlayer ? "hardSingle" : "hardCampaign";
+		string difficultyKey = matchSetup.gameMode == GameMode.Single ? "hardSingle" : "hardCampaign";
 		
 		// Each visit starts at easy whatever was saved before.
 		PlayerPrefs.DeleteKey(difficultyKey);

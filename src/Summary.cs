@@ -51,7 +51,7 @@ public class Summary : MonoBehaviour {
             state = State.Multiplayer;
         } else if(matchData.gameMode == GameMode.SameDevice) {
             state = State.SameDevice;
-        } else if(matchData.gameMode == GameMode.SingleSkirmish) {
+        } else if(matchData.gameMode == GameMode.Single) {
             state = State.Single;
         } else if(matchData.gameMode == GameMode.SingleCampaign) {
             state = State.SingleCampaign;

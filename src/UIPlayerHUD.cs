@@ -1,7 +1,5 @@
 using UnityEngine;
 
-public delegate void PlayerUnitDeployDelegate(PlayerData playerData, UnitDefinition definition, ISelector selector);
-public delegate void PlayerCommandDeployDelegate(PlayerData playerData, CommandDefinition definition, ISelector selector);
 
 public class UIPlayerHUD : MonoBehaviour, IGameCommander, IPlayerHUD {
 	public event PlayerUnitDeployDelegate OnUnitDeploy;

@@ -1,0 +1,3 @@
+// Namespaces that some files import but that hold nothing.
+namespace Games.Fighters {}
+namespace LanreLio {}

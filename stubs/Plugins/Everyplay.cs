@@ -1,0 +1,104 @@
+// Stand-in for the Everyplay plugin (gameplay video recording), for running the game off-engine.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class Everyplay
+{
+	static bool recording;
+	static bool paused;
+
+	// Host-readable: the metadata set for the recording and the low-memory flag.
+	public static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
+	public static bool LowMemoryDevice { get; private set; }
+
+	static Everyplay()
+	{
+		EngineHost.Resetting += ResetState;
+	}
+
+	static void ResetState()
+	{
+		recording = false;
+		paused = false;
+		Metadata.Clear();
+		LowMemoryDevice = false;
+	}
+
+	public static bool IsSupported()
+	{
+		return true;
+	}
+
+	public static bool IsRecordingSupported()
+	{
+		return true;
+	}
+
+	public static bool IsSingleCoreDevice()
+	{
+		return Environment.ProcessorCount == 1;
+	}
+
+	public static void SetLowMemoryDevice(bool state)
+	{
+		LowMemoryDevice = state;
+	}
+
+	public static bool IsRecording()
+	{
+		return recording;
+	}
+
+	public static bool IsPaused()
+	{
+		return paused;
+	}
+
+	public static void StartRecording()
+	{
+		recording = true;
+		paused = false;
+		Console.WriteLine("Everyplay: recording started");
+	}
+
+	public static void StopRecording()
+	{
+		if (recording)
+			Console.WriteLine("Everyplay: recording stopped");
+		recording = false;
+		paused = false;
+	}
+
+	public static void PauseRecording()
+	{
+		if (recording)
+			paused = true;
+	}
+
+	public static void ResumeRecording()
+	{
+		paused = false;
+	}
+
+	public static void SetMetadata(string key, object val)
+	{
+		Metadata[key] = val;
+	}
+
+	public static void SetMetadata(Dictionary<string, object> dict)
+	{
+		foreach (KeyValuePair<string, object> pair in dict)
+			Metadata[pair.Key] = pair.Value;
+	}
+
+	public static void Show()
+	{
+		Console.WriteLine("Everyplay: Show");
+	}
+
+	public static void ShowSharingModal()
+	{
+		Console.WriteLine("Everyplay: ShowSharingModal");
+	}
+}

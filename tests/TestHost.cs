@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// Each test starts the engine stand-in afresh, with its own saved-data folder and the example's scenes.
+public abstract class EngineTest : IDisposable
+{
+	protected EngineTest()
+	{
+		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
+		EngineHost.Reset();
+		Scenes.Register();
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+	}
+
+	protected static void Load(string scene)
+	{
+		Application.LoadLevel(scene);
+		EngineHost.Frame();
+	}
+
+	protected static void Tap(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		if (go == null) throw new InvalidOperationException("nothing at " + path);
+		UICamera.Tap(go);
+		EngineHost.Frame();
+	}
+}
