@@ -25,7 +25,7 @@ public class Pool<T> where T : Component
 	{
 		foreach (T item in items)
 		{
-			if (!NGUITools.GetActive(item.gameObject))
+			if (!item.gameObject.activeSelf)
 			{
 				NGUITools.SetActive(item.gameObject, true);
 				return item;

@@ -7,6 +7,7 @@ public abstract class EngineTest : IDisposable
 {
 	protected EngineTest()
 	{
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
 		EngineHost.Reset();
 		Scenes.Register();

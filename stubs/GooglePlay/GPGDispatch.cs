@@ -1,6 +1,7 @@
 // Stand-in for the Google Play Game Services plugin's callback delivery (service results arrive on a later frame), for running the game off-engine.
 using System;
 using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 // Service callbacks are queued and raised after the next frame's Update, like the plugin's
@@ -27,15 +28,21 @@ internal static class GPGDispatch
 		pending.Add(callback);
 	}
 
-	// Callbacks posted while delivering wait for the next frame.
+	// Callbacks posted while delivering wait for the next frame. Each is a separate message: one
+	// that throws doesn't stop the rest, and the first error goes on to the engine's log.
 	static void Deliver()
 	{
 		if (pending.Count == 0)
 			return;
 		Action[] now = pending.ToArray();
 		pending.Clear();
-		foreach (Action a in now)
-			a();
+		Exception error = null;
+		foreach (Action a in now) {
+			try { a(); }
+			catch (Exception e) { if (error == null) error = e; }
+		}
+		if (error != null)
+			ExceptionDispatchInfo.Capture(error).Throw();
 	}
 
 	internal static void Log(string message)

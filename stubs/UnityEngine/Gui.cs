@@ -12,8 +12,8 @@ namespace UnityEngine
 	// Editor drawing: nothing is drawn off-engine.
 	public sealed class Gizmos
 	{
-		public static Color color { get; set; }
-		public static Matrix4x4 matrix { get; set; }
+		public static Color color { get; set; } = Color.white;
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
 		public static void DrawSphere(Vector3 center, float radius) { }
 
