@@ -13,7 +13,17 @@ public static partial class Scenes
 		EngineHost.RegisterScene("Init", Init);
 		EngineHost.RegisterScene("Intro", Intro);
 		EngineHost.RegisterScene("FirstMenu", FirstMenu);
+		RegisterBattle();
+		RegisterOffline();
+		RegisterOnline();
+		RegisterMenus();
 	}
+
+	// Each part of the game registers its own scenes in its own file (Scenes.Battle.cs, Scenes.Offline.cs, ...).
+	static partial void RegisterBattle();
+	static partial void RegisterOffline();
+	static partial void RegisterOnline();
+	static partial void RegisterMenus();
 
 	// The object at a slash-separated path under parent (or at the root), made where it is missing.
 	public static GameObject Make(string path, GameObject parent = null)
@@ -103,7 +113,7 @@ public static partial class Scenes
 
 	static GameObject RatePopupPrefab()
 	{
-		GameObject popup = Prefab("RatePopup", "RateNow", "RateLater", "NoThanks", "Alarm Text");
+		GameObject popup = UIPrefab("RatePopup", "RateNow", "RateLater", "NoThanks", "Alarm Text");
 		popup.transform.Find("Alarm Text").gameObject.AddComponent<UILabel>();
 		popup.AddComponent<RatePopup>();
 		return popup;

@@ -251,7 +251,7 @@ public class OnlineSummary : MonoBehaviour, IView
 		
 		
 		
-		PlayGameServices.submitScore("YOUR_LEADERBOARD_ID", battlepoints);
+		PlayGameServices.submitScore("CgkI6qbAhOwWEAIQNQ", battlepoints);
 			
 			
 	}

@@ -122,10 +122,9 @@ public class OthersArchive : MonoBehaviour, IView
 				this.archiveList = this.archivePanel.transform.Find("List").GetComponent<UIGrid>();
 				this.archiveListBackground = this.archivePanel.transform.Find("Background").GetComponent<UIStretch>();
 		
-				// This runs before sign-in, so the first ShowState coroutine can start while
-				// playServiceAchievements is still null. The rebuild that follows sign-in fills
-				// the list again.
-				state = State.All;
+				// Only the filter is set here; the list is built once the achievements are known,
+				// below or after sign-in.
+				_state = State.All;
 		
 				// When the player is not signed in, labels and achievement data are filled in
 				// HandlePlayerAuthenticated after authentication succeeds.

@@ -37,8 +37,8 @@ public class LockstepDataTests
 		var pings = new CircularBuffer<float>(3);
 		foreach (float ping in new float[] { 1, 2, 3, 4 }) pings.Add(ping);
 		Assert.Equal(new float[] { 4, 2, 3 }, pings.Cast<float>().ToArray());
-		Assert.True(pings.Contains(4));
-		Assert.False(pings.Contains(1));
+		Assert.Contains(4f, pings);
+		Assert.DoesNotContain(1f, pings);
 	}
 
 	[Fact]

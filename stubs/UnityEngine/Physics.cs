@@ -195,16 +195,16 @@ namespace UnityEngine
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
-			return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+			return Cast(ray, out hitInfo, DefaultRaycastLayers);
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
 		{
-			return Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+			return Cast(new Ray(origin, direction), out hitInfo, DefaultRaycastLayers);
 		}
 
 		// Nearest hit; triggers are hit too (Unity 4's default).
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+		static bool Cast(Ray ray, out RaycastHit hitInfo, int layerMask)
 		{
 			hitInfo = new RaycastHit();
 			bool found = false;
@@ -213,7 +213,7 @@ namespace UnityEngine
 				float d;
 				Vector3 n;
 				if (((1 << c.gameObject.layer) & layerMask) == 0 || !c.RayHit(ray, out d, out n)) continue;
-				if (d > distance || (found && d >= hitInfo.distance)) continue;
+				if (found && d >= hitInfo.distance) continue;
 				hitInfo.point = ray.origin + ray.direction * d;
 				hitInfo.normal = n;
 				hitInfo.distance = d;
@@ -403,6 +403,7 @@ namespace UnityEngine
 			touching = now;
 			foreach (Pair p in now)
 			{
+				if (!p.a.Live || !p.b.Live) continue;
 				if (!before.Contains(p)) p.Send(p.trigger ? "OnTriggerEnter" : "OnCollisionEnter");
 				else if (!p.trigger) p.Send("OnCollisionStay");
 			}
