@@ -120,7 +120,9 @@ public static partial class Scenes
 		Sprites(view, "Camera/Anchor/Background/blackbg", "Camera/Anchor/Panel/Loading View/ImageHolder/MapImage");
 		Labels(view, "Camera/Anchor/Panel/Loading View/MapName", "Camera/Anchor/Panel/Loading View/MapNameTip");
 		Add<Animation>("Camera/Anchor/Panel", view).AddState("loadingview", 1f, false);
-		view.AddComponent<LoadingView>().mapImageAtlases = new UIAtlas[0];
+		UIAtlas maps = view.AddComponent<UIAtlas>();
+		foreach (string map in new[] { "map1", "map16" }) maps.spriteList.Add(new UIAtlas.Sprite { name = map });
+		view.AddComponent<LoadingView>().mapImageAtlases = new[] { maps };
 		return view;
 	}
 

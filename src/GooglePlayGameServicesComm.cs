@@ -358,7 +358,6 @@ public class GooglePlayGameServicesComm : MonoBehaviour, ICommunication
     public void measurePing(byte playerId)
     {
         PingPong pingMsg = new PingPong();
-        pingMsg.header = PacketType.Ping;
         pingMsg.player = playerId;
         pingMsg.time = DateTime.Now.Ticks;
 		txPacket(pingMsg);		

@@ -246,8 +246,6 @@ public class OthersStatistics : MonoBehaviour, IView {
     uint tanksReinforcementPointAmount = 0;
     uint tankDestroyerReinforcementPointAmount = 0;
     uint commandsIssued = 0;
-    // Battle points won per kind of enemy unit destroyed: count times the unit's battle points,
-    // e.g. 3 kills of a unit worth 20 add 60.
     foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
       UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
       if (unitDefinition == null) {

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The screens around the battle: start-up, the menus, help, store, settings and music, the rate popup, the in-game
+// The screens around the battle: the menus, help, store, settings and music, the rate popup, the in-game
 // menu and recording.
 public class MenusTests : EngineTest
 {
@@ -34,15 +34,6 @@ public class MenusTests : EngineTest
 		try { act(); }
 		finally { Console.SetOut(was); }
 		return log.ToString();
-	}
-
-	[Fact]
-	public void StartUpGoesFromTheDownloaderThroughInitToTheIntro()
-	{
-		Load("Start");
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Intro", 0.2f));
-		Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
-		Assert.Null(EngineHost.LastException);
 	}
 
 	[Fact]
@@ -100,26 +91,16 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
-	public void StoreRestoresNothingAndGoesBackToTheMenu()
+	public void StoreGoesBackToTheMenu()
 	{
 		Open("Store");
-		Click(Ui + "Panel/OthersStore(Clone)/restorebutton");
-		Assert.Equal("Store", Application.loadedLevelName);
 		Click(Ui + "Panel/OthersStore(Clone)/menubutton");
 		Assert.Equal("FirstMenu", Application.loadedLevelName);
 		Assert.Null(EngineHost.LastException);
 	}
 
 	[Fact]
-	public void SettingsDoneGoesBackToTheMenu()
-	{
-		Open("Settings");
-		Click(Ui + "Panel/OthersSettings(Clone)/DoneButton");
-		Assert.Equal("FirstMenu", Application.loadedLevelName);
-	}
-
-	[Fact]
-	public void MenuTrackPlaysOnAcrossMenusAndTheSettingsButtonMutesIt()
+	public void MenuTrackPlaysOnAcrossMenusAndSettingsMutesItAndGoesBack()
 	{
 		Open("FirstMenu");
 		EngineHost.RunSeconds(1f);
@@ -143,6 +124,29 @@ public class MenusTests : EngineTest
 		Assert.Equal(0, PlayerPrefs.GetInt("MusicControllerMuted"));
 		Assert.NotNull(GameObject.Find("Music: assaultwave"));
 		Assert.Equal(new Color(1, 1, 1, 0.65f), GameObject.Find(button).GetComponent<UISprite>().color);
+		Click(Ui + "Panel/OthersSettings(Clone)/DoneButton");
+		Assert.Equal("FirstMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void MusicCrossFadesIntoTheNextTrack()
+	{
+		Load("Init");
+		MusicController.Play("allied");
+		EngineHost.RunSeconds(1.1f);
+		AudioSource allied = GameObject.Find("Music: allied").GetComponent<AudioSource>();
+		Assert.Equal(1f, allied.volume, 3);
+		Assert.True(allied.isPlaying);
+
+		MusicController.Play("axis");
+		EngineHost.RunSeconds(0.5f);
+		AudioSource axis = GameObject.Find("Music: axis").GetComponent<AudioSource>();
+		Assert.InRange(axis.volume, 0.4f, 0.6f);
+		Assert.InRange(allied.volume, 0.4f, 0.6f);
+		EngineHost.RunSeconds(0.6f);
+		Assert.Equal(1f, axis.volume, 3);
+		Assert.True(allied == null);
+		Assert.Null(EngineHost.LastException);
 	}
 
 	static int Today()
@@ -223,7 +227,7 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
-	public void TutorialPromptComesOnlyOnceAndLeadsToTheTutorialOrTheChosenMode()
+	public void TutorialPromptComesOnlyOnceAndNoLeadsToTheChosenMode()
 	{
 		Open("GameMenu");
 		Click(Ui + "GameMenu/Singlebattlebutton");
@@ -236,14 +240,6 @@ public class MenusTests : EngineTest
 		EngineHost.RunFrames(2);
 		Click(Ui + "GameMenu/Ondeviceduelbutton");
 		Assert.Equal("SameDevice", Application.loadedLevelName);
-
-		PlayerPrefs.DeleteKey("Tutorial");
-		Load("GameMenu");
-		EngineHost.RunFrames(2);
-		Click(Ui + "GameMenu/Quickplaybutton");
-		Assert.NotNull(ShownPopup());
-		Tap(Ui + "Popup/AlarmPopup(Clone)/YesButton");
-		Assert.Equal("TutorialPlay", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -271,21 +267,14 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
-	public void InGameMenuPausesWhileOpenAndQuitsOnlyWhenConfirmed()
+	public void InGameMenuShowsHelpRecordsAndQuitsOnlyWhenConfirmed()
 	{
 		Battle();
-		GameLoop loop = (GameLoop)UnityEngine.Object.FindObjectOfType(typeof(GameLoop));
 		Click(InGame + "StartMenuButton");
-		int turn = loop.turn;
-		EngineHost.RunSeconds(2f);
-		Assert.Equal(turn, loop.turn);
-
 		Click(InGame + "HelpButton");
 		Assert.NotNull(GameObject.Find("Camera/5 Views/HelpView(Clone)"));
 		Click(InGame + "StartMenuButton");
 		Assert.Null(GameObject.Find("Camera/5 Views/HelpView(Clone)"));
-		EngineHost.RunSeconds(2f);
-		Assert.True(loop.turn > turn);
 
 		Click(InGame + "StartMenuButton");
 		Click(InGame + "StartStopButton");

@@ -24,6 +24,25 @@ public class OfflineModesTests : EngineTest
 	}
 
 	[Fact]
+	public void QuickPlayGivesBothSidesTheRandomMapsArmies()
+	{
+		UnityEngine.Random.generator = new System.Random(7);
+		Load("QuickPlay");
+		MatchSetup setup = Started();
+		Assert.Equal(GameMode.Single, setup.gameMode);
+		Assert.Equal("map1", setup.Map.map);
+		LocalPlayerSetup player = setup.localPlayers.Single(), bot = setup.localBots.Single();
+		Assert.Equal("US", player.nation.nation);
+		Assert.Equal("GE", bot.nation.nation);
+		Assert.Equal(setup.Map.unitsus, player.units.Select(u => u.id));
+		Assert.Equal(setup.Map.commandsus, player.commands.Select(c => c.id));
+		// The bot gets the map's easy army of its side.
+		Assert.Equal(setup.Map.enemyge, bot.units.Select(u => u.id));
+		Assert.Equal(setup.Map.enemycommandsge, bot.commands.Select(c => c.id));
+		AssertRegistered("Player1", "ZBot1");
+	}
+
+	[Fact]
 	public void NewCampaignOverASavedOneAsksFirstThenStartsTheFirstMapAgainstTheHardEnemy()
 	{
 		PlayerPrefs.SetInt("CampaignSide", 0);

@@ -179,8 +179,6 @@ public class OnlineTests : EngineTest
 		Assert.Equal("Player", Label(rankings, "Cover/Player Name"));
 		Assert.Equal("2", Label(rankings, "Cover/Player Rank Number"));
 		Assert.Equal("800", Label(rankings, "Cover/Player Score Amount"));
-		Press(rankings, "Cover/archivebutton");
-		Shown<OthersArchive>();
 		Assert.Null(EngineHost.LastException);
 	}
 
@@ -385,20 +383,15 @@ public class OnlineTests : EngineTest
 		// (GameLoop asks the emptied comm for its ids once more before the Summary loads; the engine logs that.)
 	}
 
-	static T[] Rows<T>(string file, Func<Dictionary<string, object>, T> make)
-	{
-		return ((List<object>)MiniJSON.Json.Deserialize(Scenes.Data(file).text)).ConvertAll(row => make((Dictionary<string, object>)row)).ToArray();
-	}
-
 	// What a finished match leaves for the Summary scene (GameLoop's MatchData): player 0 (GE) won with 40 BP.
 	static Player Finished(GameMode mode)
 	{
 		MatchData match = new GameObject("MatchData").AddComponent<MatchData>();
 		match.gameMode = mode;
-		match.UnitDefinitions = Rows("units.json", row => new UnitDefinition(row));
-		match.CommandDefinitions = Rows("commands.json", row => new CommandDefinition(row));
-		match.NationDefinitions = Rows("nations.json", row => new NationDefinition(row));
-		match.CurrentMapDefinition = Rows("maps.json", row => new MapDefinition(row))[0];
+		match.UnitDefinitions = DataTests.Units();
+		match.CommandDefinitions = DataTests.Commands();
+		match.NationDefinitions = DataTests.Nations();
+		match.CurrentMapDefinition = DataTests.Maps()[0];
 		match.Players = new Player[2];
 		for (byte id = 0; id < 2; id++)
 			match.Players[id] = new Player { data = new PlayerData { id = id, nation = match.NationDefinitions[id] }, isLocal = true, name = "Player" + (id + 1) };

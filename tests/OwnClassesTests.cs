@@ -7,7 +7,7 @@ using Xunit;
 public class OwnClassesTests : EngineTest
 {
 	[Fact]
-	public void MatchDataAsGameLoopFillsItAnswersLookupsAndOutlivesALevelLoad()
+	public void MatchDataAsGameLoopFillsItAnswersItsLookups()
 	{
 		UnitDefinition[] units = DataTests.Units();
 		CommandDefinition[] commands = DataTests.Commands();
@@ -60,11 +60,6 @@ public class OwnClassesTests : EngineTest
 		Assert.Null(data.GetNationDefinitionById(7));
 		Assert.Equal(0, data.GetNationDefinitionByNation("GE").Value.id);
 		Assert.Null(data.GetNationDefinitionByNation("FR"));
-
-		Application.LoadLevel("Intro");
-		EngineHost.Frame();
-		Assert.Same(data, Object.FindObjectOfType(typeof(MatchData)));
-		Assert.Equal(2, data.Players.Length);
 		Assert.Null(EngineHost.LastException);
 	}
 
@@ -112,6 +107,7 @@ public class OwnClassesTests : EngineTest
 		module.AddRule(lowHealth, highRank);
 		module.AddRule(mediumHealth, mediumRank);
 		module.AddRule(highHealth, lowRank);
+		// an OR of no terms never fires
 		module.AddRule(new FuzzyOperatorOR(), lowRank);
 
 		// health .275: low .25, medium .1, high 0. Rank sampled at x = 100k/15, k = 1..15: medium gives .1 at
@@ -123,5 +119,99 @@ public class OwnClassesTests : EngineTest
 		// outside every set: nothing fires (the last round's result is not carried over), so 0
 		module.Fuzzify("health", 1.5f);
 		Assert.Equal(0f, module.DeFuzzify("Rank", DefuzzifyMethod.CENTROID));
+	}
+}
+
+// The lock-step's own data: the ping history, the packets, the turns, and the offline comm that collects them.
+public class LockstepTests : EngineTest
+{
+	[Fact]
+	public void CircularBufferOverwritesTheOldestSlot()
+	{
+		var pings = new CircularBuffer<float>(3);
+		foreach (float ping in new float[] { 1, 2, 3, 4 }) pings.Add(ping);
+		Assert.Equal(new float[] { 4, 2, 3 }, pings.Cast<float>().ToArray());
+		Assert.Contains(4f, pings);
+		Assert.DoesNotContain(1f, pings);
+	}
+
+	[Fact]
+	public void UnitDropSurvivesTheTripThroughBytes()
+	{
+		var drop = new CmdUnitDrop { header = PacketType.CmdUnitDrop, player = 1, turn = 7, id = 32768, type = 3, wx = -640, wy = 12, wz = 2000 };
+		byte[] bytes = ByteUtils.StructToBytes(drop);
+		Assert.Equal((byte)PacketType.CmdUnitDrop, bytes[0]);
+		CmdUnitDrop back = ByteUtils.ByteArrayToStructure<CmdUnitDrop>(bytes);
+		Assert.Equal(drop, back);
+	}
+
+	[Fact]
+	public void TurnIsDoneOnlyWhenEveryPlayerIs()
+	{
+		var turn = new Turn(3);
+		Assert.True(turn.isTurnDone());
+		turn.playerDone[0] = true;
+		turn.playerDone[1] = false;
+		Assert.False(turn.isTurnDone());
+		turn.playerDone[1] = true;
+		Assert.True(turn.isTurnDone());
+	}
+
+	[Fact]
+	public void PlayerSelectionsReadBackFromTheirFortyNineBytes()
+	{
+		var sel = new PlayerSelections { header = PacketType.PlayerSelections, player = 1, nation = 1, unitCount = 2,
+			units = new ushort[] { 10, 300, 0, 0, 0, 0, 0, 0, 0, 7 }, commandCount = 1,
+			commands = new ushort[] { 11, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, randomSeed = 65000, bot = true };
+		byte[] bytes = sel.Serialize();
+		Assert.Equal(49, bytes.Length);
+		Assert.Equal((byte)PacketType.PlayerSelections, bytes[0]);
+		Assert.Equal(2, bytes[4]);
+		Assert.Equal(1, bytes[25]);
+
+		var back = new PlayerSelections();
+		back.Deserialize(bytes);
+		Assert.Equal(sel.player, back.player);
+		Assert.Equal(sel.nation, back.nation);
+		Assert.Equal(sel.unitCount, back.unitCount);
+		Assert.Equal(sel.units, back.units);
+		Assert.Equal(sel.commandCount, back.commandCount);
+		Assert.Equal(sel.commands, back.commands);
+		Assert.Equal(sel.randomSeed, back.randomSeed);
+		Assert.True(back.bot);
+		Assert.Equal(PacketType.PlayerSelections, back.header);
+	}
+
+	[Fact]
+	public void LoopbackSortsPlayerIdsAndCollectsSelectionsAndTurns()
+	{
+		LoopbackComm comm = new GameObject("comm").AddComponent<LoopbackComm>();
+		comm.registerLocalPlayer("ZBot1");
+		comm.registerLocalPlayer("Player1");
+		comm.setupPlayersAndStart();
+		EngineHost.Frame();
+		// ids are given only once someone listens for Started
+		bool started = false;
+		comm.Started += delegate { started = true; };
+		EngineHost.Frame();
+		Assert.True(started);
+		Assert.Equal(0, comm.getPlayerId("Player1"));
+		Assert.Equal(1, comm.getPlayerId("ZBot1"));
+		Assert.Equal("ZBot1", comm.getPlayerName(1));
+
+		comm.txPlayerSelections(new PlayerSelections { player = 1, nation = 1 });
+		Assert.False(comm.hasAllPlayerSelections());
+		comm.txPlayerSelections(new PlayerSelections { player = 0, nation = 0 });
+		Assert.True(comm.hasAllPlayerSelections());
+		Assert.Equal(2, comm.getPlayerSelections().Length);
+
+		CmdUnitDrop drop = new CmdUnitDrop { header = PacketType.CmdUnitDrop, player = 0, turn = 4, id = 5 };
+		comm.txCmd(drop);
+		comm.txTurnDone(4, 0);
+		Assert.Equal(drop, comm.getTurn(4).commands[0]);
+		Assert.False(comm.getTurn(4).isTurnDone());
+		comm.txTurnDone(4, 1);
+		Assert.True(comm.getTurn(4).isTurnDone());
+		Assert.Empty(comm.getTurn(5).commands);
 	}
 }

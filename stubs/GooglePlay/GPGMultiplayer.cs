@@ -8,8 +8,8 @@ using UnityEngine;
 // Room callbacks arrive through GPGMultiplayerManager's events on the next frame.
 public static class GPGMultiplayer
 {
-	// Host-side: the local player's participant id in every room (the game sorts ids to number players).
-	public static string HostLocalParticipantId = "p_local";
+	// The local player's participant id in every room (the game sorts ids to number players).
+	const string LocalParticipantId = "p_local";
 	// Host-side: raised at once for every message the game sends (to participant id, null = all; data; reliable).
 	public static event Action<string, byte[], bool> HostMessageSent;
 
@@ -28,7 +28,6 @@ public static class GPGMultiplayer
 
 	static void ResetState()
 	{
-		HostLocalParticipantId = "p_local";
 		HostMessageSent = null;
 		available.Clear();
 		invitations.Clear();
@@ -68,15 +67,6 @@ public static class GPGMultiplayer
 			return;
 		peers.RemoveAt(i);
 		GPGMultiplayerManager.PostPeerLeft(participantId, disconnected);
-	}
-
-	// Host-side: the local player loses the room (onDisconnectedFromRoomEvent).
-	public static void HostDisconnectFromRoom()
-	{
-		if (room == null)
-			return;
-		CloseRoom();
-		GPGMultiplayerManager.PostDisconnectedFromRoom();
 	}
 
 	// Host-side: a peer in the connected room sends bytes to the local player.
@@ -191,7 +181,7 @@ public static class GPGMultiplayer
 	// Null outside a room.
 	public static string getCurrentPlayerParticipantId()
 	{
-		return room != null ? HostLocalParticipantId : null;
+		return room != null ? LocalParticipantId : null;
 	}
 
 	// The other participants in the room (not the local player).

@@ -72,11 +72,6 @@ public class GPGMultiplayerManager : MonoBehaviour
 		GPGDispatch.Post(() => { if (onLeftRoomEvent != null) onLeftRoomEvent(); });
 	}
 
-	internal static void PostDisconnectedFromRoom()
-	{
-		GPGDispatch.Post(() => { if (onDisconnectedFromRoomEvent != null) onDisconnectedFromRoomEvent(); });
-	}
-
 	internal static void PostPeerLeft(string participantId, bool disconnected)
 	{
 		if (disconnected)

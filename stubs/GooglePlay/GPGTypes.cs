@@ -12,7 +12,6 @@ public static class AchievementState
 {
 	public const int Unlocked = 0;
 	public const int Revealed = 1;
-	public const int Hidden = 2;
 }
 
 public class GPGAchievementMetadata

@@ -16,9 +16,9 @@ public static class PlayGameServices
 		public long seq;
 	}
 
-	// Host-side: who signs in, and whether sign-in fails.
-	public static string HostLocalPlayerId = "player1";
-	public static string HostLocalPlayerName = "Player";
+	// The one local player; host-side: whether sign-in fails.
+	const string LocalPlayerId = "player1";
+	const string LocalPlayerName = "Player";
 	public static bool HostFailSignIn;
 
 	static bool signedIn;
@@ -35,8 +35,6 @@ public static class PlayGameServices
 
 	static void ResetState()
 	{
-		HostLocalPlayerId = "player1";
-		HostLocalPlayerName = "Player";
 		HostFailSignIn = false;
 		signedIn = false;
 		authorized = false;
@@ -64,8 +62,8 @@ public static class PlayGameServices
 		}
 		signedIn = true;
 		authorized = true;
-		GPGDispatch.Log("signed in " + HostLocalPlayerId);
-		GPGManager.PostAuthenticationSucceeded(HostLocalPlayerId);
+		GPGDispatch.Log("signed in " + LocalPlayerId);
+		GPGManager.PostAuthenticationSucceeded(LocalPlayerId);
 	}
 
 	// No UI: signs in only a player who signed in before; otherwise nothing is raised.
@@ -74,7 +72,7 @@ public static class PlayGameServices
 		if (signedIn || !authorized || HostFailSignIn)
 			return;
 		signedIn = true;
-		GPGManager.PostAuthenticationSucceeded(HostLocalPlayerId);
+		GPGManager.PostAuthenticationSucceeded(LocalPlayerId);
 	}
 
 	public static bool isSignedIn()
@@ -88,8 +86,8 @@ public static class PlayGameServices
 		if (!signedIn)
 			return null;
 		GPGPlayerInfo info = new GPGPlayerInfo();
-		info.playerId = HostLocalPlayerId;
-		info.name = HostLocalPlayerName;
+		info.playerId = LocalPlayerId;
+		info.name = LocalPlayerName;
 		return info;
 	}
 
@@ -181,7 +179,7 @@ public static class PlayGameServices
 			GPGDispatch.Log("submitScore ignored: signed out");
 			return;
 		}
-		PutScore(leaderboardId, HostLocalPlayerId, HostLocalPlayerName, score);
+		PutScore(leaderboardId, LocalPlayerId, LocalPlayerName, score);
 	}
 
 	static void PutScore(string leaderboardId, string playerId, string displayName, long score)

@@ -4,13 +4,8 @@ namespace Holoville.HOTween
 	public class TweenEvent
 	{
 		public readonly IHOTweenComponent tween;
-		public readonly object[] parms;
 
-		internal TweenEvent(IHOTweenComponent tween, object[] parms)
-		{
-			this.tween = tween;
-			this.parms = parms;
-		}
+		internal TweenEvent(IHOTweenComponent tween) { this.tween = tween; }
 	}
 
 	public enum EaseType

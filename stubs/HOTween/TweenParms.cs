@@ -20,7 +20,6 @@ namespace Holoville.HOTween
 		internal TweenDelegate.TweenCallback onStart;
 		internal TweenDelegate.TweenCallback onComplete;
 		internal TweenDelegate.TweenCallbackWParms onCompleteWParms;
-		internal object[] onCompleteParms;
 
 		public TweenParms Prop(string propName, object endValue)
 		{
@@ -67,10 +66,10 @@ namespace Holoville.HOTween
 			return this;
 		}
 
+		// The game reads only the tween from the event, so the parameters are not kept.
 		public TweenParms OnComplete(TweenDelegate.TweenCallbackWParms function, params object[] funcParms)
 		{
 			onCompleteWParms = function;
-			onCompleteParms = funcParms;
 			return this;
 		}
 	}

@@ -1,18 +1,16 @@
-// Stand-in for HOTween's tween objects (IHOTweenComponent, ABSTweenComponent, Tweener), for running the game off-engine.
+// Stand-in for HOTween's tween objects (IHOTweenComponent, Tweener), for running the game off-engine.
 using System;
 using System.Reflection;
 using UnityEngine;
-using Holoville.HOTween.Core;
 
 namespace Holoville.HOTween
 {
 	public interface IHOTweenComponent
 	{
-		void Kill();
 	}
 
 	// Drives the named fields/properties of its target by reflection, one Step per frame.
-	public class Tweener : ABSTweenComponent
+	public class Tweener : IHOTweenComponent
 	{
 		readonly object _target;
 		readonly float duration;
@@ -21,6 +19,7 @@ namespace Holoville.HOTween
 		float elapsed;
 		bool started;
 		internal bool completed;
+		internal bool killed;
 		MemberInfo[] members;
 		object[] startValues;
 		object[] endValues;
@@ -44,7 +43,7 @@ namespace Holoville.HOTween
 			}
 		}
 
-		public override void Kill()
+		public void Kill()
 		{
 			if (killed)
 				return;
@@ -89,7 +88,7 @@ namespace Holoville.HOTween
 			if (parms.onComplete != null)
 				parms.onComplete();
 			if (parms.onCompleteWParms != null)
-				parms.onCompleteWParms(new TweenEvent(this, parms.onCompleteParms));
+				parms.onCompleteWParms(new TweenEvent(this));
 			if (parms.autoKill)
 				Kill();
 		}
@@ -156,15 +155,5 @@ namespace Holoville.HOTween
 			}
 			throw new NotSupportedException("HOTween: cannot tween a " + a.GetType().Name);
 		}
-	}
-}
-
-namespace Holoville.HOTween.Core
-{
-	public abstract class ABSTweenComponent : IHOTweenComponent
-	{
-		internal bool killed;
-
-		public abstract void Kill();
 	}
 }

@@ -2,13 +2,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Setting currentLanguage loads the TextAsset of that name from languages, else from Resources.Load(name):
+// Setting currentLanguage loads the TextAsset Resources.Load(name) gives:
 // "key = value" lines ("\n" in a value is a line break). A key with no entry localizes to itself.
 public class Localization : MonoBehaviour
 {
 	static Localization mInstance;
 
-	public TextAsset[] languages;
 	string mLanguage;
 	Dictionary<string, string> mEntries = new Dictionary<string, string>();
 
@@ -47,11 +46,7 @@ public class Localization : MonoBehaviour
 			if (mLanguage == value) return;
 			mLanguage = value;
 			mEntries.Clear();
-			TextAsset asset = null;
-			if (languages != null)
-				foreach (TextAsset a in languages)
-					if (a != null && a.name == value) asset = a;
-			if (asset == null && value != null) asset = Resources.Load(value) as TextAsset;
+			TextAsset asset = value != null ? Resources.Load(value) as TextAsset : null;
 			if (asset != null) Load(asset.text);
 		}
 	}

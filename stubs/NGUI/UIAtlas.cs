@@ -2,23 +2,19 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// No texture: the atlas is its list of named sprites, which the host fills.
+// No art off-engine: the atlas is its list of named blank sprites, which the host fills.
 public class UIAtlas : MonoBehaviour
 {
 	public class Sprite
 	{
 		public string name;
-		// Pixel rectangle in the atlas; its size is what MakePixelPerfect gives a sprite.
-		public Rect outer;
 	}
 
 	public List<Sprite> spriteList = new List<Sprite>();
 
 	public Sprite GetSprite(string name)
 	{
-		foreach (Sprite s in spriteList)
-			if (s != null && s.name == name) return s;
-		return null;
+		return spriteList.Find(s => s.name == name);
 	}
 }
 

@@ -6,11 +6,10 @@
 // SendMessage(..., DontRequireReceiver) to the target's components; each call returns whether it was delivered.
 //   bool UICamera.Tap(GameObject target)                  OnPress(true), OnPress(false), OnClick(), in this frame.
 //   bool UICamera.Press(GameObject target, bool pressed)  OnPress(pressed). A release only needs input to be on.
-//   bool UICamera.Drag(GameObject target, Vector2 delta, int steps)
-//       OnDrag(delta / steps) steps times, running EngineHost.Frame() after each (screen pixels).
 //   bool UICamera.DragTo(GameObject target, Vector2 screenPos, int steps)
-//       Like Drag, each step covering the rest of the way from the target's screen position (its camera's
-//       pixelRect) to screenPos, divided by the steps left.
+//       OnDrag steps times (screen pixels), running EngineHost.Frame() after each; each step covers the rest
+//       of the way from the target's screen position (its camera's pixelRect) to screenPos, divided by the
+//       steps left.
 // A deploy from the HUD: Press(item, true); DragTo(item, spot, 10); Press(item, false).
 using UnityEngine;
 
@@ -32,18 +31,6 @@ public class UICamera : MonoBehaviour
 	{
 		if (pressed ? !Reaches(target) : !InputOn(target)) return false;
 		target.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
-		return true;
-	}
-
-	public static bool Drag(GameObject target, Vector2 delta, int steps)
-	{
-		if (steps < 1) steps = 1;
-		for (int i = 0; i < steps; i++)
-		{
-			if (!InputOn(target)) return false;
-			target.SendMessage("OnDrag", (1f / steps) * delta, SendMessageOptions.DontRequireReceiver);
-			EngineHost.Frame();
-		}
 		return true;
 	}
 

@@ -1,23 +1,11 @@
-// Stand-in for NGUI 2.x's UIPanel, UIDraggablePanel and SpringPanel (and UIDrawCall's Clipping), for running the game off-engine.
+// Stand-in for NGUI 2.x's UIPanel, UIDraggablePanel and SpringPanel, for running the game off-engine.
 using System;
 using UnityEngine;
 
-// Only the clipping modes; there are no draw calls.
-public class UIDrawCall
-{
-	public enum Clipping
-	{
-		None,
-		HardClip,
-		AlphaClip,
-		SoftClip,
-	}
-}
-
 public class UIPanel : MonoBehaviour
 {
-	public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
-	// Centre (x, y) and size (z, w) of the clip area in the panel's local space.
+	// Centre (x, y) and size (z, w) of the clip area in the panel's local space; a panel clips when both
+	// sizes are set.
 	public Vector4 clipRange;
 	float mAlpha = 1f;
 
@@ -31,10 +19,12 @@ public class UIPanel : MonoBehaviour
 	public bool IsVisible(Vector3 worldPos)
 	{
 		if (mAlpha < 0.001f) return false;
-		if (clipping == UIDrawCall.Clipping.None) return true;
+		if (!clipped) return true;
 		Vector3 p = NGUIMath.FromWorld(transform, worldPos);
 		return Math.Abs(p.x - clipRange.x) <= clipRange.z * 0.5f && Math.Abs(p.y - clipRange.y) <= clipRange.w * 0.5f;
 	}
+
+	internal bool clipped { get { return clipRange.z > 0f && clipRange.w > 0f; } }
 
 	// Scrolls the content by moving the panel while its clip area stays where it is on screen.
 	internal void MoveRelative(Vector3 relative)
@@ -45,11 +35,9 @@ public class UIPanel : MonoBehaviour
 	}
 }
 
-// Scrolls the clipped UIPanel on the same object along the axes where scale is not zero.
+// Scrolls the clipped UIPanel on the same object.
 public class UIDraggablePanel : MonoBehaviour
 {
-	public Vector3 scale = Vector3.one;
-
 	public UIPanel panel
 	{
 		get { return GetComponent<UIPanel>(); }
@@ -65,13 +53,10 @@ public class UIDraggablePanel : MonoBehaviour
 	public void ResetPosition()
 	{
 		UIPanel p = panel;
-		if (p == null || p.clipping == UIDrawCall.Clipping.None) return;
+		if (p == null || !p.clipped) return;
 		Bounds b = bounds;
 		Vector4 cr = p.clipRange;
-		Vector3 move = Vector3.zero;
-		if (scale.x != 0f) move.x = cr.x - (b.min.x + cr.z * 0.5f);
-		if (scale.y != 0f) move.y = cr.y - (b.max.y - cr.w * 0.5f);
-		p.MoveRelative(move);
+		p.MoveRelative(new Vector3(cr.x - (b.min.x + cr.z * 0.5f), cr.y - (b.max.y - cr.w * 0.5f), 0f));
 	}
 
 	// No scroll bars exist off-engine, so there is nothing to update.

@@ -32,14 +32,7 @@ public class UIAnchor : MonoBehaviour
 {
 	public enum Side
 	{
-		BottomLeft,
-		Left,
-		TopLeft,
 		Top,
-		TopRight,
-		Right,
-		BottomRight,
 		Bottom,
-		Center,
 	}
 }

@@ -1,32 +1,17 @@
 // Stand-in for NGUI 2.x's UITweener, TweenPosition and TweenAlpha, for running the game off-engine.
 using UnityEngine;
 
-// Plays (linearly) while enabled: after delay seconds the factor runs from 0 to 1 over duration seconds
-// (1 to 0 when played backwards), then the tweener disables itself.
+// Plays (linearly) while enabled: the factor runs from 0 to 1 over duration seconds (1 to 0 when played
+// backwards), then the tweener disables itself.
 public abstract class UITweener : MonoBehaviour
 {
 	public float duration = 1f;
-	public float delay;
 	float mFactor;
 	float mDirection = 1f;
-	float mWait;
-	bool mStarted;
 
 	protected void Update()
 	{
-		float dt = Time.deltaTime;
-		if (!mStarted)
-		{
-			mStarted = true;
-			mWait = delay;
-		}
-		if (mWait > 0f)
-		{
-			mWait -= dt;
-			if (mWait > 0f) return;
-			dt = -mWait;
-		}
-		mFactor += (duration > 0f ? dt / duration : 1f) * mDirection;
+		mFactor += (duration > 0f ? Time.deltaTime / duration : 1f) * mDirection;
 		bool finished = mDirection > 0f ? mFactor >= 1f : mFactor <= 0f;
 		mFactor = Mathf.Clamp01(mFactor);
 		Sample(mFactor);
@@ -39,10 +24,9 @@ public abstract class UITweener : MonoBehaviour
 		enabled = true;
 	}
 
-	// Back to the start of the current direction (shown at once); the delay runs again.
+	// Back to the start of the current direction (shown at once).
 	public void Reset()
 	{
-		mStarted = false;
 		mFactor = mDirection > 0f ? 0f : 1f;
 		Sample(mFactor);
 	}

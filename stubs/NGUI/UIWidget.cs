@@ -24,11 +24,6 @@ public abstract class UIWidget : MonoBehaviour
 	{
 		get { return new Vector2(1f, 1f); }
 	}
-
-	// Only sprites whose atlas entry has a size change (their scale); nothing else depends on pixels here.
-	public virtual void MakePixelPerfect()
-	{
-	}
 }
 
 public class UISprite : UIWidget
@@ -43,12 +38,9 @@ public class UISprite : UIWidget
 		set { mFill = Mathf.Clamp01(value); }
 	}
 
-	// The sprite takes the pixel size of its atlas entry.
-	public override void MakePixelPerfect()
+	// The sprite would take the pixel size of its atlas entry; atlases hold no sprites off-engine.
+	public void MakePixelPerfect()
 	{
-		UIAtlas.Sprite sp = atlas != null ? atlas.GetSprite(spriteName) : null;
-		if (sp != null && sp.outer.width > 0f && sp.outer.height > 0f)
-			transform.localScale = new Vector3((float)Math.Round(sp.outer.width), (float)Math.Round(sp.outer.height), 1f);
 	}
 }
 

@@ -3,14 +3,14 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+// Recording state only: no video is captured off-device.
 public static class Everyplay
 {
 	static bool recording;
 	static bool paused;
 
-	// Host-readable: the metadata set for the recording and the low-memory flag.
+	// Host-readable: the metadata set for the recording.
 	public static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
-	public static bool LowMemoryDevice { get; private set; }
 
 	static Everyplay()
 	{
@@ -22,9 +22,9 @@ public static class Everyplay
 		recording = false;
 		paused = false;
 		Metadata.Clear();
-		LowMemoryDevice = false;
 	}
 
+	// Reported supported so that the game's recording paths run, though nothing is captured.
 	public static bool IsSupported()
 	{
 		return true;
@@ -40,9 +40,9 @@ public static class Everyplay
 		return Environment.ProcessorCount == 1;
 	}
 
+	// No video is captured, so there is no recorder memory to tune.
 	public static void SetLowMemoryDevice(bool state)
 	{
-		LowMemoryDevice = state;
 	}
 
 	public static bool IsRecording()

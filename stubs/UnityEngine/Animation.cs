@@ -1,11 +1,10 @@
 // Stand-in for UnityEngine's Animation and AnimationState (engine API), for running the game off-engine.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	// Named states with a length that play over time; no curves are sampled and nothing moves.
-	public sealed class Animation : Behaviour, IEnumerable
+	public sealed class Animation : Behaviour
 	{
 		sealed class Clip
 		{
@@ -43,7 +42,7 @@ namespace UnityEngine
 				foreach (Clip c in clips)
 					if (c.name == name)
 					{
-						s = new AnimationState(c.name, c.length, c.loop);
+						s = new AnimationState(c.length, c.loop);
 						states[name] = s;
 						return s;
 					}
@@ -51,18 +50,18 @@ namespace UnityEngine
 			}
 		}
 
-		public IEnumerator GetEnumerator()
+		List<AnimationState> States()
 		{
 			List<AnimationState> all = new List<AnimationState>();
 			foreach (Clip c in clips) all.Add(this[c.name]);
-			return all.GetEnumerator();
+			return all;
 		}
 
 		public bool isPlaying
 		{
 			get
 			{
-				foreach (AnimationState s in this)
+				foreach (AnimationState s in States())
 					if (s.playing) return true;
 				return false;
 			}
@@ -79,7 +78,7 @@ namespace UnityEngine
 		{
 			AnimationState state = this[animation];
 			if (state == null) return false;
-			foreach (AnimationState s in this)
+			foreach (AnimationState s in States())
 				if (s != state) s.Halt();
 			queued = null;
 			state.playing = true;
@@ -102,13 +101,7 @@ namespace UnityEngine
 
 		public void Rewind()
 		{
-			foreach (AnimationState s in this) s.time = 0f;
-		}
-
-		public void Stop()
-		{
-			queued = null;
-			foreach (AnimationState s in this) s.Halt();
+			foreach (AnimationState s in States()) s.time = 0f;
 		}
 
 		static void AdvanceAll()
@@ -123,7 +116,7 @@ namespace UnityEngine
 		void Advance(float dt)
 		{
 			bool busy = false;
-			foreach (AnimationState s in this)
+			foreach (AnimationState s in States())
 				if (s.playing && !s.Advance(dt)) busy = true;
 			if (queued != null && !busy)
 			{
@@ -139,14 +132,12 @@ namespace UnityEngine
 		internal bool playing;
 		readonly bool loop;
 
-		internal AnimationState(string name, float length, bool loop)
+		internal AnimationState(float length, bool loop)
 		{
-			this.name = name;
 			this.length = length;
 			this.loop = loop;
 		}
 
-		public string name { get; private set; }
 		public float length { get; private set; }
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;

@@ -31,11 +31,7 @@ namespace UnityEngine
 
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 
-		// The engine saves PlayerPrefs on quit; the host reads EngineHost.QuitRequested.
-		public static void Quit()
-		{
-			PlayerPrefs.Save();
-			EngineHost.QuitRequested = true;
-		}
+		// The engine saves PlayerPrefs on quit; the host runs the frames, so it decides when to stop.
+		public static void Quit() { PlayerPrefs.Save(); }
 	}
 }

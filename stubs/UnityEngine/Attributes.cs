@@ -6,9 +6,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{
-		internal readonly string menuName;
-
-		public AddComponentMenu(string menuName) { this.menuName = menuName; }
+		public AddComponentMenu(string menuName) { }
 	}
 
 	// GameObject.AddComponent adds the required type first when it is missing.

@@ -4,8 +4,6 @@ namespace UnityEngine
 	// No samples are kept: nothing is ever heard.
 	public sealed class AudioClip : Object
 	{
-		public AudioClip() { }
-
 		// Host side: a clip of the given length in seconds.
 		public AudioClip(string name, float length)
 		{
@@ -26,12 +24,6 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 
 		public void Play() { isPlaying = true; }
-
-		public void Stop()
-		{
-			isPlaying = false;
-			time = 0f;
-		}
 
 		// A one-shot leaves the source's own clip and state alone.
 		public void PlayOneShot(AudioClip clip) { }

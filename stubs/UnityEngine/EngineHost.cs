@@ -17,7 +17,6 @@ namespace UnityEngine
 		// Raised with the scene name after a scene (also additive) was built.
 		public static event Action<string> SceneLoaded;
 
-		public static bool QuitRequested { get; internal set; }
 		// The last exception a game callback threw (the engine logs it and goes on).
 		public static Exception LastException { get; private set; }
 
@@ -73,12 +72,6 @@ namespace UnityEngine
 			return go;
 		}
 
-		public static void SetScreenSize(int width, int height)
-		{
-			Screen.width = width;
-			Screen.height = height;
-		}
-
 		internal static Object LoadResource(string path)
 		{
 			Object o;
@@ -106,11 +99,8 @@ namespace UnityEngine
 				System.Collections.IEnumerator e = r as System.Collections.IEnumerator;
 				if (e != null) Coroutine.Start(b, e);
 			}
-			if (Time.timeScale > 0f)
-			{
-				Each(live, "FixedUpdate");
-				Physics.Simulate(Time.fixedDeltaTime);
-			}
+			Each(live, "FixedUpdate");
+			Physics.Simulate(Time.fixedDeltaTime);
 			Each(live, "Update");
 			if (AfterUpdate != null)
 			{
@@ -166,9 +156,9 @@ namespace UnityEngine
 			PlayerPrefs.Unload();
 			Time.Clear();
 			Application.loadedLevelName = "";
-			QuitRequested = false;
 			LastException = null;
-			SetScreenSize(1024, 768);
+			Screen.width = 1024;
+			Screen.height = 768;
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			if (Resetting != null) Resetting();
 		}

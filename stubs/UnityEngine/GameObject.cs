@@ -55,7 +55,7 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		// Adds [RequireComponent] types first; Awake/OnEnable run now if the object is active.
-		public Component AddComponent(Type componentType)
+		internal Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				if (!r.type.IsAbstract && GetComponent(r.type) == null) AddComponent(r.type);
@@ -89,23 +89,23 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 
-		// This object and its descendants, depth first; inactive objects only when asked.
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
+		// This object and its active descendants, depth first.
+		public T[] GetComponentsInChildren<T>() where T : Component
 		{
 			List<T> found = new List<T>();
-			Collect(ownTransform, includeInactive, found);
+			Collect(ownTransform, found);
 			return found.ToArray();
 		}
 
-		static void Collect<T>(Transform t, bool includeInactive, List<T> found) where T : Component
+		static void Collect<T>(Transform t, List<T> found) where T : Component
 		{
-			if (!includeInactive && !t.owner.activeInHierarchy) return;
+			if (!t.owner.activeInHierarchy) return;
 			foreach (Component c in t.owner.components)
 			{
 				T x = c as T;
 				if (x != null) found.Add(x);
 			}
-			foreach (Transform child in t.children) Collect(child, includeInactive, found);
+			foreach (Transform child in t.children) Collect(child, found);
 		}
 
 		// "name", "a/b" (b under a parent named a, anywhere) or "/a/b" (a is a root); active objects only.

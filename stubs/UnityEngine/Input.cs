@@ -3,20 +3,15 @@ namespace UnityEngine
 {
 	public sealed class Input
 	{
-		static Gyroscope device = new Gyroscope();
-
-		static Input()
-		{
-			EngineHost.Resetting += () => device = new Gyroscope();
-		}
+		static readonly Gyroscope device = new Gyroscope();
 
 		public static Gyroscope gyro { get { return device; } }
 	}
 
-	// There is no sensor here: the rate of rotation reads zero.
+	// There is no sensor here: it is never enabled and the rate of rotation reads zero.
 	public class Gyroscope
 	{
-		public bool enabled { get; set; }
+		public bool enabled { get { return false; } }
 		public Vector3 rotationRate { get { return Vector3.zero; } }
 	}
 }

@@ -1,14 +1,11 @@
 // Stand-in for UnityEngine's ParticleSystem (engine API), for running the game off-engine.
 namespace UnityEngine
 {
-	// Playback state only; no particles are simulated or drawn.
 	public sealed class ParticleSystem : Component
 	{
 		public float time { get; set; }
-		public bool isPlaying { get; private set; }
 
-		public void Play() { isPlaying = true; }
-
-		public void Stop() { isPlaying = false; }
+		// No particles are simulated or drawn off-engine.
+		public void Play() { }
 	}
 }

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, VelocityChange = 2 }
 
 	[Flags]
 	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionZ = 8 }
@@ -75,25 +75,25 @@ namespace UnityEngine
 		}
 	}
 
+	// Centred on its transform.
 	public sealed class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 
 		float WorldRadius
 		{
-			get { return Math.Max(WorldLength(center, new Vector3(radius, 0, 0)), Math.Max(WorldLength(center, new Vector3(0, radius, 0)), WorldLength(center, new Vector3(0, 0, radius)))); }
+			get { return Math.Max(WorldLength(Vector3.zero, new Vector3(radius, 0, 0)), Math.Max(WorldLength(Vector3.zero, new Vector3(0, radius, 0)), WorldLength(Vector3.zero, new Vector3(0, 0, radius)))); }
 		}
 
 		internal override Bounds WorldBounds()
 		{
 			float r = WorldRadius;
-			return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
+			return new Bounds(transform.position, new Vector3(r, r, r) * 2f);
 		}
 
 		internal override bool RayHit(Ray ray, out float distance, out Vector3 normal)
 		{
-			Vector3 c = transform.TransformPoint(center);
+			Vector3 c = transform.position;
 			float r = WorldRadius;
 			Vector3 m = ray.origin - c;
 			float b = Vector3.Dot(m, ray.direction), k = Vector3.Dot(m, m) - r * r, disc = b * b - k;
@@ -148,18 +148,7 @@ namespace UnityEngine
 
 		static LayerMask()
 		{
-			BuiltIns();
-			EngineHost.Resetting += BuiltIns;
-		}
-
-		static void BuiltIns()
-		{
-			names = new string[32];
-			names[0] = "Default";
-			names[1] = "TransparentFX";
-			names[2] = "Ignore Raycast";
-			names[4] = "Water";
-			names[5] = "UI";
+			EngineHost.Resetting += () => names = new string[32];
 		}
 
 		public static int NameToLayer(string layerName)
@@ -180,7 +169,6 @@ namespace UnityEngine
 		// Gap within which two boxes count as touching, and ground counts as just below.
 		const float Skin = 0.01f;
 
-		static Vector3 g = new Vector3(0, -9.81f, 0);
 		static HashSet<Pair> touching = new HashSet<Pair>();
 		static List<Collider> grounds;
 		static List<Bounds> groundBounds;
@@ -188,10 +176,11 @@ namespace UnityEngine
 
 		static Physics()
 		{
-			EngineHost.Resetting += () => { g = new Vector3(0, -9.81f, 0); touching = new HashSet<Pair>(); grounds = null; };
+			EngineHost.Resetting += () => { touching = new HashSet<Pair>(); grounds = null; };
 		}
 
-		public static Vector3 gravity { get { return g; } set { g = value; } }
+		// Unity's default gravity.
+		public static Vector3 gravity { get { return new Vector3(0, -9.81f, 0); } }
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{

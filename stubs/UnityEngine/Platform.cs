@@ -14,7 +14,7 @@ namespace UnityEngine
 		Android
 	}
 
-	// Size set by the host (EngineHost.SetScreenSize).
+	// Size set by EngineHost.Reset.
 	public sealed class Screen
 	{
 		public static int width { get; internal set; }
@@ -53,8 +53,7 @@ namespace UnityEngine
 
 	public sealed class QualitySettings
 	{
-		static int level;
-
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+		// Nothing is rendered off-engine, so there is no quality to set.
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 }

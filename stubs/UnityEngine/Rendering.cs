@@ -7,43 +7,21 @@ namespace UnityEngine
 		// Not copied when the object is instantiated, so every renderer gets its own material.
 		sealed class Instance { public Material material; }
 
-		Material shared;
 		Instance own = new Instance();
 
-		public bool enabled { get; set; } = true;
-
-		public Material sharedMaterial
-		{
-			get { return shared; }
-			set { shared = value; own.material = null; }
-		}
-
-		// As in Unity, the first use makes a copy of the shared material for this renderer alone.
+		// This renderer's own material, made on first use.
 		public Material material
 		{
 			get
 			{
-				if (own.material == null)
-				{
-					own.material = shared != null ? new Material(shared) : new Material();
-					shared = own.material;
-				}
+				if (own.material == null) own.material = new Material();
 				return own.material;
 			}
-			set { shared = own.material = value; }
 		}
 	}
 
 	public class Material : Object
 	{
-		public Material() { }
-
-		public Material(Material source)
-		{
-			name = source.name;
-			mainTexture = source.mainTexture;
-		}
-
 		public Texture mainTexture { get; set; }
 	}
 
@@ -65,7 +43,6 @@ namespace UnityEngine
 	public sealed class RenderTexture : Texture
 	{
 		static RenderTexture current;
-		bool created;
 
 		static RenderTexture()
 		{
@@ -76,10 +53,8 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
 		}
 
-		public int depth { get; private set; }
 		public bool generateMips { get; set; }
 		public bool useMipMap { get; set; }
 
@@ -89,15 +64,12 @@ namespace UnityEngine
 			set { current = value; }
 		}
 
-		public bool Create()
-		{
-			created = true;
-			return true;
-		}
+		// There is no GPU off-engine: no texture memory is ever created, so there is none to release.
+		public bool Create() { return false; }
 
-		public bool IsCreated() { return created; }
+		public bool IsCreated() { return false; }
 
-		public void Release() { created = false; }
+		public void Release() { }
 	}
 
 	public sealed class GL

@@ -37,7 +37,7 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (isKinematic) return;
-			velocity += Change(mode == ForceMode.Force || mode == ForceMode.Impulse ? force / mass : force, mode);
+			velocity += mode == ForceMode.Force ? force / mass * Time.fixedDeltaTime : force;
 		}
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position)
@@ -52,23 +52,18 @@ namespace UnityEngine
 			AddTorque(transform.rotation * torque, mode);
 		}
 
-		static Vector3 Change(Vector3 v, ForceMode mode)
-		{
-			return mode == ForceMode.Force || mode == ForceMode.Acceleration ? v * Time.fixedDeltaTime : v;
-		}
-
 		// Inertia is that of a solid box the size of the collider's bounds, about the world axes.
 		void AddTorque(Vector3 torque, ForceMode mode)
 		{
 			if (isKinematic) return;
-			if (mode == ForceMode.Force || mode == ForceMode.Impulse)
+			if (mode == ForceMode.Force)
 			{
 				Collider c = collider;
 				Vector3 s = c != null ? c.WorldBounds().size : Vector3.zero;
 				Vector3 inertia = new Vector3(s.y * s.y + s.z * s.z, s.x * s.x + s.z * s.z, s.x * s.x + s.y * s.y) * (mass / 12f);
-				torque = new Vector3(torque.x / Math.Max(inertia.x, mass), torque.y / Math.Max(inertia.y, mass), torque.z / Math.Max(inertia.z, mass));
+				torque = new Vector3(torque.x / Math.Max(inertia.x, mass), torque.y / Math.Max(inertia.y, mass), torque.z / Math.Max(inertia.z, mass)) * Time.fixedDeltaTime;
 			}
-			angularVelocity += Change(torque, mode);
+			angularVelocity += torque;
 		}
 
 		internal void Step(float dt)

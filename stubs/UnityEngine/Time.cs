@@ -13,25 +13,20 @@ namespace UnityEngine
 		public static float smoothDeltaTime { get; private set; }
 		// FixedUpdate runs once per frame, so the fixed step is the host's frame step.
 		public static float fixedDeltaTime { get { return EngineHost.TimeStep; } }
-		public static float timeScale = 1f;
-		// Unscaled time of the frames run so far.
-		public static float realtimeSinceStartup { get; private set; }
 
 		internal static void Advance(float step)
 		{
 			frameCount++;
-			deltaTime = step * timeScale;
+			deltaTime = step;
 			exactTime += deltaTime;
 			smoothDeltaTime = frameCount == 1 ? deltaTime : smoothDeltaTime + (deltaTime - smoothDeltaTime) * 0.2f;
-			realtimeSinceStartup += step;
 		}
 
 		internal static void Clear()
 		{
 			exactTime = 0;
 			frameCount = 0;
-			deltaTime = smoothDeltaTime = realtimeSinceStartup = 0f;
-			timeScale = 1f;
+			deltaTime = smoothDeltaTime = 0f;
 		}
 	}
 }

@@ -100,7 +100,7 @@ namespace UnityEngine
 
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
-			position += relativeTo == Space.World ? translation : rotation * translation;
+			position += translation;
 		}
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)

@@ -1,14 +1,11 @@
 // Stand-in for UnityEngine's WWW (engine API), for running the game off-engine.
-using System;
-
 namespace UnityEngine
 {
 	// There is no network here: every request is done at once with an error and no data.
-	public sealed class WWW : IDisposable, IYieldDone
+	public sealed class WWW : IYieldDone
 	{
 		public WWW(string url)
 		{
-			isDone = true;
 			error = "No network off-engine: " + url + " was not fetched";
 		}
 
@@ -17,11 +14,9 @@ namespace UnityEngine
 			return new WWW(url);
 		}
 
-		public bool isDone { get; private set; }
+		bool IYieldDone.isDone { get { return true; } }
 		public string error { get; private set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
+		public float progress { get { return 1f; } }
 		public Texture2D texture { get; private set; }
-
-		public void Dispose() { }
 	}
 }

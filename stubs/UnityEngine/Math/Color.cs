@@ -20,6 +20,5 @@ namespace UnityEngine
 		}
 
 		public static Color operator *(float d, Color c) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
-		public static Color operator *(Color c, float d) { return d * c; }
 	}
 }

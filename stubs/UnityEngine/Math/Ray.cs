@@ -3,13 +3,10 @@ namespace UnityEngine
 {
 	public struct Ray
 	{
-		Vector3 o, d;
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 
-		public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
-
-		public Vector3 origin { get { return o; } set { o = value; } }
-		public Vector3 direction { get { return d; } set { d = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return o + d * distance; }
+		public Vector3 origin { get; private set; }
+		public Vector3 direction { get; private set; }
 	}
 
 	public struct RaycastHit
@@ -18,7 +15,5 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 }
