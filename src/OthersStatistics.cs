@@ -131,43 +131,7 @@ public class OthersStatistics : MonoBehaviour, IView {
 
     PlayerStatistics statistics = LoadStatistics(nationDefinition.Value);
 
-    uint battles = statistics.battles;
-    uint victories = statistics.wins;
-    uint defeats = statistics.losses;
-    uint infantryReinforcementPointAmount = 0;
-    uint tanksReinforcementPointAmount = 0;
-    uint tankDestroyerReinforcementPointAmount = 0;
-    uint commandsIssued = 0;
-    // Battle points won per kind of enemy unit destroyed: count times the unit's battle points,
-    // e.g. 3 kills of a unit worth 20 add 60.
-    foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
-      UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
-      if (unitDefinition == null) {
-        Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
-        continue;
-      }
-
-      if (unitDefinition.Value.type == "Infantry" || unitDefinition.Value.type == "Stationary") {
-        infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
-      } else if (unitDefinition.Value.typename.IndexOf("destroyer", StringComparison.OrdinalIgnoreCase) < 0) {
-        tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
-      } else {
-        tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
-      }
-    }
-
-    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
-      commandsIssued += pair.Value;
-    }
-
-    battlesLabel.text = battles.ToString();
-    victoriesLabel.text = victories.ToString();
-    defeatsLabel.text = defeats.ToString();
-    playtimeLabel.text = formatTime(statistics.timeplayed);
-    infantryLabel.text = infantryReinforcementPointAmount.ToString();
-    tanksLabel.text = tanksReinforcementPointAmount.ToString();
-    destroyerLabel.text = tankDestroyerReinforcementPointAmount.ToString();
-    commandsLabel.text = commandsIssued.ToString();
+    ShowCounts(statistics);
 
     scoreLabel.text = "0";
     // Only fades while alpha is below 1; once the panel is fully visible, later calls skip
@@ -239,41 +203,7 @@ public class OthersStatistics : MonoBehaviour, IView {
 
     PlayerStatistics statistics = LoadStatistics(nationDefinitions);
 
-    uint battles = statistics.battles;
-    uint victories = statistics.wins;
-    uint defeats = statistics.losses;
-    uint infantryReinforcementPointAmount = 0;
-    uint tanksReinforcementPointAmount = 0;
-    uint tankDestroyerReinforcementPointAmount = 0;
-    uint commandsIssued = 0;
-    foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
-      UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
-      if (unitDefinition == null) {
-        Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
-        continue;
-      }
-
-      if (unitDefinition.Value.type == "Infantry" || unitDefinition.Value.type == "Stationary") {
-        infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
-      } else if (unitDefinition.Value.typename.IndexOf("destroyer", StringComparison.OrdinalIgnoreCase) < 0) {
-        tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
-      } else {
-        tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
-      }
-    }
-
-    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
-      commandsIssued += pair.Value;
-    }
-
-    battlesLabel.text = battles.ToString();
-    victoriesLabel.text = victories.ToString();
-    defeatsLabel.text = defeats.ToString();
-    playtimeLabel.text = formatTime(statistics.timeplayed);
-    infantryLabel.text = infantryReinforcementPointAmount.ToString();
-    tanksLabel.text = tanksReinforcementPointAmount.ToString();
-    destroyerLabel.text = tankDestroyerReinforcementPointAmount.ToString();
-    commandsLabel.text = commandsIssued.ToString();
+    ShowCounts(statistics);
 
     scoreLabel.text = "0";
     while (statsPanel.GetComponent<UIPanel>().alpha != 1f) {
@@ -380,6 +310,47 @@ public class OthersStatistics : MonoBehaviour, IView {
 
   void TotalButtonClick(GameObject go) {
     StartCoroutine(ShowTotalStatistics());
+  }
+
+  // Fills the summary labels from the saved statistics.
+  void ShowCounts(PlayerStatistics statistics) {
+    uint battles = statistics.battles;
+    uint victories = statistics.wins;
+    uint defeats = statistics.losses;
+    uint infantryReinforcementPointAmount = 0;
+    uint tanksReinforcementPointAmount = 0;
+    uint tankDestroyerReinforcementPointAmount = 0;
+    uint commandsIssued = 0;
+    // Battle points won per kind of enemy unit destroyed: count times the unit's battle points,
+    // e.g. 3 kills of a unit worth 20 add 60.
+    foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
+      UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
+      if (unitDefinition == null) {
+        Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
+        continue;
+      }
+
+      if (unitDefinition.Value.type == "Infantry" || unitDefinition.Value.type == "Stationary") {
+        infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      } else if (unitDefinition.Value.typename.IndexOf("destroyer", StringComparison.OrdinalIgnoreCase) < 0) {
+        tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      } else {
+        tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+      }
+    }
+
+    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
+      commandsIssued += pair.Value;
+    }
+
+    battlesLabel.text = battles.ToString();
+    victoriesLabel.text = victories.ToString();
+    defeatsLabel.text = defeats.ToString();
+    playtimeLabel.text = formatTime(statistics.timeplayed);
+    infantryLabel.text = infantryReinforcementPointAmount.ToString();
+    tanksLabel.text = tanksReinforcementPointAmount.ToString();
+    destroyerLabel.text = tankDestroyerReinforcementPointAmount.ToString();
+    commandsLabel.text = commandsIssued.ToString();
   }
 
   // The statistics OnlineSummary saved for these nations (one file each), summed.
