@@ -17,6 +17,8 @@ public static partial class Scenes
 		RegisterOffline();
 		RegisterOnline();
 		RegisterMenus();
+		// The language file, as a TextAsset under Resources would be (GameInitialize sets "English").
+		EngineHost.RegisterResource("English", Data("English.txt"));
 	}
 
 	// Each part of the game registers its own scenes in its own file (Scenes.Battle.cs, Scenes.Offline.cs, ...).
@@ -105,7 +107,7 @@ public static partial class Scenes
 	{
 		GameObject menu = Make("Camera/Anchor/Menu", UIRoot());
 		foreach (string button in new[] { "Onsamedeviceplay", "Helpbutton", "RankingsButton", "OtherButton", "StoreButton",
-			"GameCenterButton", "GooglePlayButton", "EveryPlayButton" })
+			"SettingsButton", "GameCenterButton", "GooglePlayButton", "EveryPlayButton" })
 			Make(button, menu).AddComponent<BoxCollider>();
 		Add<UIPanel>("Camera/Anchor/Popup", UIRoot());
 		menu.AddComponent<global::FirstMenu>().ratePopupPrefab = RatePopupPrefab();

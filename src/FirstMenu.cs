@@ -10,6 +10,7 @@ public class FirstMenu : MonoBehaviour {
         UIEventListener.Get(transform.Find("RankingsButton").gameObject).onClick += RankingsButtonClick;
 		UIEventListener.Get(transform.Find("OtherButton").gameObject).onClick += OtherButtonClick;
         UIEventListener.Get(transform.Find("StoreButton").gameObject).onClick += StoreButtonClick;
+        UIEventListener.Get(transform.Find("SettingsButton").gameObject).onClick += SettingsButtonClick;
 
         UIEventListener.Get(transform.Find("GameCenterButton").gameObject).onClick += GameCenterButtonClick;
         UIEventListener.Get(transform.Find("GooglePlayButton").gameObject).onClick += GameCenterButtonClick;
@@ -94,6 +95,10 @@ public class FirstMenu : MonoBehaviour {
 	void StoreButtonClick (GameObject go) {
 		TransitionController.TransitionForward();
         Application.LoadLevel("Store");
+	}
+	void SettingsButtonClick (GameObject go) {
+		TransitionController.TransitionForward();
+        Application.LoadLevel("Settings");
 	}
 
     void GameCenterButtonClick(GameObject go) {

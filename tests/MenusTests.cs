@@ -111,8 +111,10 @@ public class MenusTests : EngineTest
 		Assert.Same(menu, GameObject.Find("Music: assaultwave").GetComponent<AudioSource>());
 		Assert.Equal(1f, menu.volume);
 
-		Load("Settings");
-		EngineHost.RunFrames(2);
+		Load("FirstMenu");
+		EngineHost.Frame();
+		Click(Ui + "Menu/SettingsButton");
+		Assert.Equal("Settings", Application.loadedLevelName);
 		string button = Ui + "Panel/OthersSettings(Clone)/MusicButton";
 		Click(button);
 		EngineHost.RunSeconds(1.2f);

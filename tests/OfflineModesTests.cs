@@ -121,7 +121,7 @@ public class OfflineModesTests : EngineTest
 		PlaySingle();
 		MatchData match = Finish(0);
 		SingleBattleSummary view = Shown<SingleBattleSummary>();
-		Assert.Equal(Localization.Localize("summary3"), Label(view, "Outcome Label"));
+		Assert.Equal("Victory", Label(view, "Outcome Label"));
 		Assert.Equal(match.CurrentMapDefinition.battlepoints.ToString(), Label(view, "Player1/BattlepointsLabel"));
 		Assert.Equal(match.Players[1].summary.battlepoints.ToString(), Label(view, "Player2/BattlepointsLabel"));
 		// Destroyed bunkers, First Aid used, victory locations, lines crossed.
@@ -139,7 +139,7 @@ public class OfflineModesTests : EngineTest
 		Finish(0);
 		SingleSummary view = Shown<SingleSummary>();
 		Assert.Equal("map1", PlayerPrefs.GetString("CampaignMap"));
-		Assert.Equal(Localization.Localize("summary3"), Label(view, "Outcome Label"));
+		Assert.Equal("Victory", Label(view, "Outcome Label"));
 		Transform unlocks = view.transform.Find("UnlockScrollPanel/List");
 		Assert.Equal(new[] { Localization.Localize("name11"), Localization.Localize("commandname6") },
 			unlocks.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
@@ -171,8 +171,8 @@ public class OfflineModesTests : EngineTest
 		MatchData match = Finish(1);
 		Assert.All(match.Players, p => Assert.True(p.isLocal && !p.bot && p.HUD is UIPlayerHUD));
 		DuelSummary view = Shown<DuelSummary>();
-		Assert.Equal(Localization.Localize("summary4"), Label(view, "Player1Container/Outcome Label"));
-		Assert.Equal(Localization.Localize("summary3"), Label(view, "Player2Container/Outcome Label"));
+		Assert.Equal("Defeat", Label(view, "Player1Container/Outcome Label"));
+		Assert.Equal("Victory", Label(view, "Player2Container/Outcome Label"));
 		string target = match.CurrentMapDefinition.battlepoints.ToString();
 		Assert.Equal(target, Label(view, "Player1Container/Player2/BattlepointsLabel"));
 		Assert.Equal(target, Label(view, "Player2Container/Player1/BattlepointsLabel"));

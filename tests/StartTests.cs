@@ -7,6 +7,7 @@ public class StartTests : EngineTest
 	[Fact]
 	public void StartGoesThroughInitAndIntroToFirstMenuOnATap()
 	{
+		Localization.instance.currentLanguage = null;
 		Load("Start");
 		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Intro", 2f));
 		EngineHost.Frame();

@@ -11,6 +11,8 @@ public abstract class EngineTest : IDisposable
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
 		EngineHost.Reset();
 		Scenes.Register();
+		// As GameInitialize sets it at the start, which a test that loads a later scene skips.
+		Localization.instance.currentLanguage = "English";
 	}
 
 	public void Dispose()
