@@ -168,6 +168,10 @@ public class GameController : MonoBehaviour
 
 		bpIndicatorPool = null;
 
+		if (loadingView != null) {
+			loadingView.OnAnimationComplete -= HandleAnimationComplete;
+			Destroy(loadingView.gameObject);
+		}
 		loadingView = null;
 
 		uiCamera = null;
@@ -643,6 +647,7 @@ public class GameController : MonoBehaviour
 		}
 		
 		matchData.communicationError = true;
+		gameLoop.enabled = false;
 		
 		Dictionary<string, string> eventData = new Dictionary<string, string> ();
 		eventData.Add ("Status", "Communication error");

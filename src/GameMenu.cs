@@ -38,16 +38,6 @@ public class GameMenu : MonoBehaviour {
         // starts hidden.
         NGUITools.SetActive(alarmPopup.gameObject, false);
 
-        // This Done handler is permanent, so it also fires when a new campaign is confirmed. It
-        // loads TutorialPlay alongside the campaign scene.
-        alarmPopup.Done += delegate {
-            Dictionary<string, string> tutorialAccepted = new Dictionary<string, string>();
-            tutorialAccepted.Add("Accepted", "Yes");
-            FlurryAndroid.logEvent("TutorialPopup", tutorialAccepted);
-
-            Application.LoadLevel("TutorialPlay");
-        };
-
         Cleanup();
         MusicController.Play("assaultwave");
 
@@ -85,8 +75,16 @@ public class GameMenu : MonoBehaviour {
         NGUITools.SetActive(alarmPopup.gameObject, true);
         alarmPopup.setAlarmText(Localization.Localize("tutorialpopup1"));
 
-        // Each call adds another Back handler and none are removed. Repeated prompts stack
-        // handlers, and every one of them loads its own scene.
+        alarmPopup.Done += delegate {
+            Dictionary<string, string> tutorialAccepted = new Dictionary<string, string>();
+            tutorialAccepted.Add("Accepted", "Yes");
+            FlurryAndroid.logEvent("TutorialPopup", tutorialAccepted);
+
+            Application.LoadLevel("TutorialPlay");
+        };
+
+        // Each call adds another Done and Back handler and none are removed. Repeated prompts stack
+        // handlers, and every Back handler loads its own scene.
         alarmPopup.Back += delegate {
             Dictionary<string, string> tutorialAccepted = new Dictionary<string, string>();
             tutorialAccepted.Add("Accepted", "No");
@@ -105,8 +103,7 @@ public class GameMenu : MonoBehaviour {
         NGUITools.SetActive(alarmPopup.gameObject, true);
         alarmPopup.setAlarmText(Localization.Localize("alarmpopup1"));
 
-        // These handlers also accumulate on every call, and the permanent tutorial Done handler
-        // runs as well.
+        // These handlers also accumulate on every call.
         alarmPopup.Done += delegate {
             PlayerPrefs.DeleteKey("CampaignSide");
             PlayerPrefs.DeleteKey("CampaignMap");

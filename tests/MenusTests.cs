@@ -25,17 +25,6 @@ public class MenusTests : EngineTest
 		EngineHost.RunFrames(2);
 	}
 
-	// What the game and the plugins log while act runs.
-	static string Log(Action act)
-	{
-		TextWriter was = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { act(); }
-		finally { Console.SetOut(was); }
-		return log.ToString();
-	}
-
 	[Fact]
 	public void FirstMenuClearsTheLastMatchAndLeadsToEachScreen()
 	{

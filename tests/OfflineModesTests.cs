@@ -51,7 +51,8 @@ public class OfflineModesTests : EngineTest
 		EngineHost.Frame();
 		AlarmPopup popup = (AlarmPopup)Object.FindObjectOfType(typeof(AlarmPopup));
 		Assert.True(NGUITools.GetActive(popup.gameObject));
-		Press(popup, "YesButton");
+		// Yes starts the campaign only: the tutorial prompt's handler does not run.
+		Assert.DoesNotContain("TutorialPopup", Log(() => Press(popup, "YesButton")));
 		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "SingleCampaign", 2f));
 		Assert.False(PlayerPrefs.HasKey("CampaignMap"));
 

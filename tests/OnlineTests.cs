@@ -374,13 +374,18 @@ public class OnlineTests : EngineTest
 		new Peer("p_rival", "Rival");
 		ToBattle();
 		EngineHost.RunSeconds(1f);
+		// The peer leaves while the loading view is still up.
+		Assert.NotNull(Object.FindObjectOfType(typeof(LoadingView)));
 		GPGMultiplayer.HostPeerLeaves("p_rival");
 		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Summary", 2f));
 		OnlineSummary summary = Shown<OnlineSummary>();
 		Assert.False(summary.transform.Find("Outcome Label").gameObject.activeSelf);
 		PlayerStatistics us = Statistics("US");
 		Assert.Equal(new uint[] { 1, 0, 0 }, new[] { us.battles, us.wins, us.losses });
-		// (GameLoop asks the emptied comm for its ids once more before the Summary loads; the engine logs that.)
+		// The summary stays, with its buttons, after the loading view's time is over.
+		EngineHost.RunSeconds(10f);
+		Assert.True(summary != null && summary.transform.Find("Footer/againbutton").gameObject.activeInHierarchy);
+		Assert.Null(EngineHost.LastException);
 	}
 
 	// What a finished match leaves for the Summary scene (GameLoop's MatchData): player 0 (GE) won with 40 BP.

@@ -26,6 +26,17 @@ public abstract class EngineTest : IDisposable
 		EngineHost.Frame();
 	}
 
+	// What the game and the plugins log while act runs.
+	protected static string Log(Action act)
+	{
+		TextWriter was = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { act(); }
+		finally { Console.SetOut(was); }
+		return log.ToString();
+	}
+
 	protected static void Tap(string path)
 	{
 		GameObject go = GameObject.Find(path);
