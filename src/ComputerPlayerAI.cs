@@ -352,7 +352,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 				if (bestUnit != null) {
 					// The absolute map coordinate along the attack axis. Targets 190 or more away
 					// from the axis origin are ignored. "continue" skips to the next command.
-					float distanceToMyVL = Mathf.Abs(matchData.mapDirection == MapDirection.East || matchData.mapDirection == MapDirection.South ? bestUnit.transform.position.z : bestUnit.transform.position.x);
+					float distanceToMyVL = Mathf.Abs(matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South ? bestUnit.transform.position.z : bestUnit.transform.position.x);
 					if (distanceToMyVL >= 190) {
 						continue;
 					}
@@ -427,7 +427,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 					}
 				}
 				if (bestUnit != null) {
-					float distanceToMyVL = Mathf.Abs(matchData.mapDirection == MapDirection.East || matchData.mapDirection == MapDirection.South ? bestUnit.transform.position.z : bestUnit.transform.position.x);
+					float distanceToMyVL = Mathf.Abs(matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South ? bestUnit.transform.position.z : bestUnit.transform.position.x);
 					// Acts only when the threat rank is below 47 or above 53.5. Ranks inside that
 					// band are skipped.
 					if (!(highestRank < 47 || highestRank > 53.5f)) {
@@ -458,7 +458,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 					}
 				}
 				if (bestUnit != null) {
-					float distanceToMyVL = Mathf.Abs(matchData.mapDirection == MapDirection.East || matchData.mapDirection == MapDirection.South ? bestUnit.transform.position.z : bestUnit.transform.position.x);
+					float distanceToMyVL = Mathf.Abs(matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South ? bestUnit.transform.position.z : bestUnit.transform.position.x);
 					if (!(highestRank < 47 || highestRank > 53.5f)) {
 						continue;
 					}
@@ -734,7 +734,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 		foreach (VictoryLocation victoryLocation in victoryLocations) {
 			SphereCollider vlCollider = (SphereCollider) victoryLocation.collider;
 			Vector3 vlPos = victoryLocation.transform.position;
-			Vector2 vlMapPos = matchData.mapDirection == MapDirection.East || matchData.mapDirection == MapDirection.South
+			Vector2 vlMapPos = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South
 				? new Vector2(vlPos.x, vlPos.z)
 				: new Vector2(vlPos.z, vlPos.x);
 			FuzzyLib.FuzzyVariable vlFLV1 = threateningFuzzyModule.CreateFLV("VP" + victoryLocation.id + "inline");
@@ -772,12 +772,12 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 
 	float RankThreatening(BaseUnit unit) {
 		threateningFuzzyModule.Fuzzify("Health", (float) unit.health / (float) unit.unitDefinition.health);
-		float distance = matchData.mapDirection == MapDirection.East || matchData.mapDirection == MapDirection.South
+		float distance = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South
 			? unit.transform.position.z : unit.transform.position.x;
 		distance = playerData.direction == AttackDirection.South
 			? Mathf.Abs(400f - distance) : Mathf.Abs(distance - 400f);
 		threateningFuzzyModule.Fuzzify("Distance", distance);
-		Vector2 unitPos = matchData.mapDirection == MapDirection.East || matchData.mapDirection == MapDirection.South
+		Vector2 unitPos = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South
 			? new Vector2(unit.transform.position.x, unit.transform.position.z)
 			: new Vector2(unit.transform.position.z, unit.transform.position.x);
 		foreach (VictoryLocation victoryLocation in victoryLocations) {
@@ -883,7 +883,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 		rankChargeFuzzyModule.Fuzzify("Speed", (float) unit.movement);
 		// This uses the across-map coordinate, matching the "inline" sets built in
 		// SetupRankCharge. It is the opposite axis from the threat distance.
-		float distance = matchData.mapDirection == MapDirection.East || matchData.mapDirection == MapDirection.South ? unit.transform.position.x : unit.transform.position.z;
+		float distance = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South ? unit.transform.position.x : unit.transform.position.z;
 		foreach (VictoryLocation victoryLocation in victoryLocations) {
 			rankChargeFuzzyModule.Fuzzify("VP" + victoryLocation.id + "inline", distance);
 		}
@@ -904,7 +904,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 		foreach (VictoryLocation victoryLocation in victoryLocations) {
 			SphereCollider vlCollider = (SphereCollider) victoryLocation.collider;
 			Vector3 vlPos = victoryLocation.transform.position;
-			float x = matchData.mapDirection == MapDirection.East || matchData.mapDirection == MapDirection.South ? vlPos.x : vlPos.z;
+			float x = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South ? vlPos.x : vlPos.z;
 			FuzzyLib.FuzzyVariable vlFLV = rankChargeFuzzyModule.CreateFLV("VP" + victoryLocation.id + "inline");
 			vlFLVs[index++] = vlFLV.AddFuzzySet("close", FuzzyLib.FuzzySet.CreateTriangularSet(x - vlCollider.radius, x, x + vlCollider.radius));
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -228,6 +229,24 @@ public class BattleTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void VehicleLeftToDriveKeepsToItsLaneAndCrossesTheEnemyLine()
+	{
+		StartBattle();
+		// The computer's tank on the middle lane, heading south: its turned spawn rotation is a hair off
+		// the lane, which the lane-keeping torque must not build up into turning.
+		BaseUnit tank = Deploy(bot, "Vehicle", 0, 200);
+		double worst = 0;
+		EngineHost.RunUntil(delegate {
+			if (game.GetUnitById(tank.id) == null) return true;
+			Vector3 f = tank.transform.forward;
+			worst = Math.Max(worst, Math.Abs(Math.Atan2(f.x, -f.z)) * 180 / Math.PI);
+			return false;
+		}, 40f);
+		Assert.InRange(worst, 0, 3);
+		Assert.Equal(1u, bot.summary.enemyLinesCrossed);
+	}
+
+	[Fact]
 	public void DestroyedUnitScoresForTheOtherSide()
 	{
 		StartBattle();
@@ -281,8 +300,17 @@ public class BattleTests : EngineTest, IDisposable
 	public void ComputerDeploysAgainstAThreatToItsSide()
 	{
 		StartBattle(true);
-		// Far enough to the side that no air strike is spent on it first.
-		Deploy(me, "Vehicle", 220, 150);
+		// At the back of its lane it is no threat yet. Here and up the lane it is 190 or more from the middle, so no air
+		// strike is spent on it first.
+		BaseUnit tank = Deploy(me, "Vehicle", 220, -300);
+		Func<float> rank = () => (float)typeof(ComputerPlayerAI).GetMethod("RankThreatening", BindingFlags.NonPublic | BindingFlags.Instance)
+			.Invoke(GameObject.Find("/BotAI").GetComponent<ComputerPlayerAI>(), new object[] { tank });
+		float atTheBack = rank();
+		EngineHost.RunFrames(20);
+		Assert.True(atTheBack < 47f && !new List<BaseUnit>(game.GetUnits()).Exists(u => u.playerData == bot.data));
+		// Up its lane near the computer's side it rises over the computer's defend threshold of 47.
+		tank.transform.position = new Vector3(220, tank.transform.position.y, 200);
+		Assert.True(rank() >= 47f);
 		Assert.True(EngineHost.RunUntil(() => new List<BaseUnit>(game.GetUnits()).Exists(u => u.playerData == bot.data), 4f));
 		BaseUnit answer = new List<BaseUnit>(game.GetUnits()).Find(u => u.playerData == bot.data);
 		Assert.InRange(answer.transform.position.x, 160, 240);

@@ -4,9 +4,14 @@ using System;
 namespace UnityEngine
 {
 	// Plain integration: gravity, forces and torques change the velocities, Physics.Simulate moves the
-	// transform, and static ground below stops a fall. Bodies do not push each other.
+	// transform, and static ground below stops a fall. Bodies do not push each other. Turning slows by
+	// Unity's default angular drag, and by friction while resting on the ground.
 	public sealed class Rigidbody : Component
 	{
+		// Unity's defaults: Rigidbody.angularDrag and the default material's friction.
+		const float AngularDrag = 0.05f;
+		const float Friction = 0.6f;
+
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
@@ -80,13 +85,20 @@ namespace UnityEngine
 			float lift;
 			if (solid && Physics.Land(c, before, out lift))
 			{
-				// Resting on the ground: no falling into it and no tipping over.
+				// Resting on the ground: no falling into it and no tipping over. Friction at the corners of
+				// its footprint (weight times Friction, at half the diagonal) slows its turning, down to a
+				// stop; the inertia is AddTorque's.
 				transform.position = transform.position + new Vector3(0, lift, 0);
 				if (v.y < 0f) v.y = 0f;
-				angularVelocity = new Vector3(0, angularVelocity.y, 0);
+				float reach = (float)Math.Sqrt(before.size.x * before.size.x + before.size.z * before.size.z) * 0.5f;
+				float stop = Friction * -Physics.gravity.y * reach / Math.Max(reach * reach / 3f, 1f) * dt;
+				float spin = angularVelocity.y;
+				angularVelocity = new Vector3(0, Math.Sign(spin) * Math.Max(Math.Abs(spin) - stop, 0f), 0);
 			}
 			velocity = v;
-			Vector3 w = angularVelocity;
+			// Unity's damping per step.
+			Vector3 w = angularVelocity * (1f / (1f + dt * AngularDrag));
+			angularVelocity = w;
 			float speed = w.magnitude;
 			if (speed > 1e-6f)
 				transform.rotation = Quaternion.AngleAxis(speed * dt * (180f / (float)Math.PI), w / speed) * transform.rotation;
