@@ -65,13 +65,15 @@ public class OthersArchive : MonoBehaviour, IView
 		{
 				get { return _state; }
 				// Setting the same value again does nothing, so pressing the current filter button
-				// never rebuilds the list.
+				// never rebuilds the list. Before sign-in only the filter is kept; the list is built
+				// with it once the achievements are known.
 				private set {
 						if (_state == value)
 								return;
 			
 						_state = value;
-						StartCoroutine(ShowState());
+						if (playServiceAchievements != null)
+								StartCoroutine(ShowState());
 				}
 		}
 	
@@ -140,7 +142,7 @@ public class OthersArchive : MonoBehaviour, IView
 		
 		void OnDestroy()
 		{
-				
+				GPGManager.authenticationSucceededEvent -= HandlePlayerAuthenticated;
 		}
 	
 		/// <summary>

@@ -50,11 +50,12 @@ public class OthersRankings : MonoBehaviour, IView {
   }
 
   /// <summary>
-  /// The GPGManager events outlive this view, so the handler must be detached or a destroyed view
-  /// would still receive scores.
+  /// The GPGManager events outlive this view, so the handlers must be detached or a destroyed view
+  /// would still receive scores or a later sign-in.
   /// </summary>
   void OnDestroy() {
     GPGManager.loadScoresSucceededEvent -= HandleScoresLoaded;
+    GPGManager.authenticationSucceededEvent -= HandlePlayerAuthenticated;
   }
 
   void HandlePlayerAuthenticated(string userId) {

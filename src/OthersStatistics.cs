@@ -107,6 +107,11 @@ public class OthersStatistics : MonoBehaviour, IView {
     }
   }
 
+  // The sign-in event outlives this view; a later sign-in must not reach a destroyed one.
+  void OnDestroy() {
+    GPGManager.authenticationSucceededEvent -= HandlePlayerAuthenticated;
+  }
+
   void HandlePlayerAuthenticated(string userId) {
     GPGManager.authenticationSucceededEvent -= HandlePlayerAuthenticated;
     nameLabel.text = PlayGameServices.getLocalPlayerInfo().name;
@@ -144,16 +149,16 @@ public class OthersStatistics : MonoBehaviour, IView {
     double totalScore = statistics.battlepoints;
 
     foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
-      GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
-      UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
-      UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
-      UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
-
       UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
       if (unitDefinition == null) {
         Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
         continue;
       }
+
+      GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
+      UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
+      UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
+      UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
 
       icon.spriteName = "Unit Icons/" + unitDefinition.Value.prefab;
       nameLabel.text = unitDefinition.Value.name;
@@ -161,16 +166,16 @@ public class OthersStatistics : MonoBehaviour, IView {
     }
 
     foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
-      GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
-      UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
-      UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
-      UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
-
       CommandDefinition? commandDefinition = GetCommandDefinitionById(pair.Key);
       if (commandDefinition == null) {
         Debug.LogError("Unknown Commad Definition Key '" + pair.Key + "'");
         continue;
       }
+
+      GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
+      UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
+      UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
+      UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
 
       icon.spriteName = "Command Icons/" + commandDefinition.Value.prefab;
       nameLabel.text = commandDefinition.Value.name;
@@ -213,39 +218,36 @@ public class OthersStatistics : MonoBehaviour, IView {
 
     double totalScore = statistics.battlepoints;
 
-    // One row per unit each nation destroyed; a unit id belongs to one side, so no row repeats.
-    for (int i = 0; i < nationDefinitions.Length; i++) {
-      NationDefinition nation = nationDefinitions[i];
-
-      foreach (KeyValuePair<ushort, uint> pair in LoadStatistics(nation).unitsDestroyed) {
-        GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
-        UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
-        UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
-        UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
-
-        UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
-        if (unitDefinition == null) {
-          Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
-          continue;
-        }
-
-        icon.spriteName = "Unit Icons/" + unitDefinition.Value.prefab;
-        nameLabel.text = unitDefinition.Value.name;
-        amount.text = pair.Value.ToString();
+    // One row per unit destroyed, with the nations' counts summed: both sides of an online duel may
+    // play the same nation, so one unit id can be in several nations' files.
+    foreach (KeyValuePair<ushort, uint> pair in statistics.unitsDestroyed) {
+      UnitDefinition? unitDefinition = GetUnitDefinitionById(pair.Key);
+      if (unitDefinition == null) {
+        Debug.LogError("Unknown Unit Definition Key '" + pair.Key + "'");
+        continue;
       }
-    }
 
-    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
       GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
       UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
       UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
       UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
 
+      icon.spriteName = "Unit Icons/" + unitDefinition.Value.prefab;
+      nameLabel.text = unitDefinition.Value.name;
+      amount.text = pair.Value.ToString();
+    }
+
+    foreach (KeyValuePair<ushort, uint> pair in statistics.commandsDeployed) {
       CommandDefinition? commandDefinition = GetCommandDefinitionById(pair.Key);
       if (commandDefinition == null) {
         Debug.LogError("Unknown Commad Definition Key '" + pair.Key + "'");
         continue;
       }
+
+      GameObject textEntity = NGUITools.AddChild(statsList.gameObject, listItemPrefab);
+      UISprite icon = textEntity.transform.Find("Icon").GetComponent<UISprite>();
+      UILabel nameLabel = textEntity.transform.Find("Name").GetComponent<UILabel>();
+      UILabel amount = textEntity.transform.Find("Amount").GetComponent<UILabel>();
 
       icon.spriteName = "Command Icons/" + commandDefinition.Value.prefab;
       nameLabel.text = commandDefinition.Value.name;
@@ -298,6 +300,8 @@ public class OthersStatistics : MonoBehaviour, IView {
 
   void GermanButtonClick(GameObject go) {
     summaryLabel.text = "German Summary";
+    // A view still fading in would add its rows to the new one's.
+    StopAllCoroutines();
     // The cast throws if no "GE" definition was loaded, before the coroutine's own null check can
     // run.
     StartCoroutine(ShowNationStatistics((NationDefinition)GetNationDefinitionByNation("GE")));
@@ -305,10 +309,12 @@ public class OthersStatistics : MonoBehaviour, IView {
 
   void UsaButtonClick(GameObject go) {
     summaryLabel.text = "U.S.A Summary";
+    StopAllCoroutines();
     StartCoroutine(ShowNationStatistics((NationDefinition)GetNationDefinitionByNation("US")));
   }
 
   void TotalButtonClick(GameObject go) {
+    StopAllCoroutines();
     StartCoroutine(ShowTotalStatistics());
   }
 

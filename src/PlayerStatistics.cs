@@ -63,23 +63,27 @@ public class PlayerStatistics
 		FileStream fileStream = File.OpenRead(filePath);
 		BinaryReader binaryReader = new BinaryReader(fileStream);
 
-		ushort version = binaryReader.ReadUInt16();
-		// An unknown version reads nothing further and leaves the current values.
-		switch(version)
-		{
-		case VERSION:
-			battlepoints = binaryReader.ReadUInt32();
-			battles = binaryReader.ReadUInt32();
-			wins = binaryReader.ReadUInt32();
-			losses = binaryReader.ReadUInt32();
-			timeplayed = binaryReader.ReadDouble();
+		// Closed even when a cut-short file throws, so the handle does not block a later save.
+		try {
+			ushort version = binaryReader.ReadUInt16();
+			// An unknown version reads nothing further and leaves the current values.
+			switch(version)
+			{
+			case VERSION:
+				battlepoints = binaryReader.ReadUInt32();
+				battles = binaryReader.ReadUInt32();
+				wins = binaryReader.ReadUInt32();
+				losses = binaryReader.ReadUInt32();
+				timeplayed = binaryReader.ReadDouble();
 
-			unitsDestroyed = ReadDictionary(binaryReader);
-			unitsDeployed = ReadDictionary(binaryReader);
-			commandsDeployed = ReadDictionary(binaryReader);
-			break;
+				unitsDestroyed = ReadDictionary(binaryReader);
+				unitsDeployed = ReadDictionary(binaryReader);
+				commandsDeployed = ReadDictionary(binaryReader);
+				break;
+			}
+		} finally {
+			binaryReader.Close();
 		}
-		binaryReader.Close();
 	}
 
 	public void WriteDictionary(Dictionary<ushort, uint> dict, BinaryWriter binaryWriter)

@@ -189,20 +189,47 @@ public class OnlineTests : EngineTest
 		ge.battlepoints = 120; ge.battles = 3; ge.wins = 2; ge.losses = 1; ge.timeplayed = 5400;
 		ge.unitsDestroyed[13] = 4; ge.unitsDestroyed[10] = 2; ge.commandsDeployed[2] = 5;
 		us.battlepoints = 30; us.battles = 1; us.losses = 1; us.timeplayed = 600;
-		us.unitsDestroyed[0] = 1; us.commandsDeployed[3] = 2;
+		// Both sides may play the same nation, so the US file can hold a US unit that the German one holds too.
+		us.unitsDestroyed[0] = 1; us.unitsDestroyed[13] = 1; us.commandsDeployed[3] = 2;
 		ge.save();
 		us.save();
 		Open("Others");
 		Press(Shown<OthersRankings>(), "Cover/statisticsbutton");
 		OthersStatistics stats = Shown<OthersStatistics>();
-		// Infantry counts the US infantry's 1 BP four times; tanks the two US tanks and the German one at 3 BP.
-		Assert.Equal(new[] { "150", "4", "2", "2", "01h 40min", "4", "9", "7" }, Figures(stats));
-		Assert.Equal(5, stats.transform.Find("StatsPanel/List").childCount);
+		// Infantry counts the US infantry's 1 BP five times; tanks the two US tanks and the German one at 3 BP.
+		Assert.Equal(new[] { "150", "4", "2", "2", "01h 40min", "5", "9", "7" }, Figures(stats));
+		Transform rows = stats.transform.Find("StatsPanel/List");
+		Assert.Equal(5, rows.childCount);
+		Assert.Equal("5", Label(rows.GetChild(0), "Amount"));
 
 		Press(stats, "gebutton");
 		Assert.Equal("German Summary", Label(stats, "Summary Type Label"));
 		Assert.Equal(new[] { "120", "3", "2", "1", "01h 30min", "4", "6", "5" }, Figures(stats));
 		Assert.Equal(3, stats.transform.Find("StatsPanel/List").childCount);
+		Assert.Null(EngineHost.LastException);
+	}
+
+	[Fact]
+	public void ScreensLeftBeforeSignInDoNotHearALaterSignIn()
+	{
+		PlayGameServices.HostFailSignIn = true;
+		Open("Others");
+		OthersRankings rankings = Shown<OthersRankings>();
+		UILabel rankingsName = rankings.transform.Find("Cover/Player Name").GetComponent<UILabel>();
+		Press(rankings, "Cover/statisticsbutton");
+		OthersStatistics stats = Shown<OthersStatistics>();
+		UILabel statsName = stats.transform.Find("Player Name").GetComponent<UILabel>();
+		Press(stats, "archivebutton");
+		OthersArchive archive = Shown<OthersArchive>();
+		UILabel archiveName = archive.transform.Find("Player Name").GetComponent<UILabel>();
+		Press(archive, "menubutton");
+		EngineHost.RunFrames(2);
+
+		PlayGameServices.HostFailSignIn = false;
+		Press(GameObject.Find("Menu/GooglePlayButton"));
+		EngineHost.RunFrames(2);
+		Assert.True(PlayGameServices.isSignedIn());
+		Assert.All(new[] { rankingsName, statsName, archiveName }, label => Assert.NotEqual("Player", label.text));
 		Assert.Null(EngineHost.LastException);
 	}
 

@@ -28,6 +28,8 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine); }
 
+		public void StopAllCoroutines() { Coroutine.StopAll(this); }
+
 		public static void print(object message) { Debug.Log(message); }
 	}
 }
