@@ -322,8 +322,8 @@ public class DuelSelectUnits : MonoBehaviour, IView
 		UICheckbox[] cbs = scrollList.GetComponentsInChildren<UICheckbox>();
 
 		// Random entries are ticked through the same handlers used by taps until the count reaches
-		// 10.
-		while (canSelect(player)) {
+		// 10 or no unlocked entry is left unticked.
+		while (canSelect(player) && Array.Exists(cbs, delegate(UICheckbox c) { return !c.isChecked && !c.GetComponent<OnlineSelector>().Locked; })) {
 			UICheckbox cb = cbs[UnityEngine.Random.Range(0, cbs.Length)];
 			if (cb.isChecked) {
 				continue;

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -85,6 +86,22 @@ public class OfflineModesTests : EngineTest
 			Assert.All(player.units, u => Assert.Equal(player.nation.nation, u.nation));
 		}
 		AssertRegistered("Player1", "Player2");
+	}
+
+	[Fact]
+	public async Task DuelAutomaticPicksEndWhenFewerThanTenAreOffered()
+	{
+		// No commands: each side offers only its five units.
+		((GameObject)Resources.Load("DuelSelectUnits")).GetComponent<DuelSelectUnits>().commandDefinitionJson = new TextAsset("[]");
+		DuelSides(0, 1);
+		DuelSelectBattle battle = Shown<DuelSelectBattle>();
+		Press(battle, "Player1/Over/Checkbox");
+		Press(battle, "Player2/Over/Checkbox");
+		DuelSelectUnits units = Shown<DuelSelectUnits>();
+		Task press = Task.Run(() => Press(units, "Player1/Cover/Automatic Selection Button"));
+		Assert.True(press == await Task.WhenAny(press, Task.Delay(10000)), "automatic selection does not end");
+		await press;
+		Assert.Equal("5 / 10", Label(units, "Player1/Cover/Selected Amount"));
 	}
 
 	[Fact]
