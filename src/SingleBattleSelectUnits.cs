@@ -289,53 +289,53 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 							{
 								if (value.typename == "Tank")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flame tank").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flame tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Medium tank")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Tank destroyer")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank destroyer").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank destroyer", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Antitank")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flamethrower").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flamethrower", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}				
 								else if (value.typename == "Machinegun")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("SP gun").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("SP gun", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Heavy tank")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Anti-tank Gun").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Anti-tank Gun", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "SP gun")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank destroyer").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank destroyer", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Light tank")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename).Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename, bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 							}
 							else
 							{
-								unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename).Value;
+								unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename, bot).Value;
 								bot.units.Add(unitDefinitionToAdd);
 							}
 						}
@@ -346,64 +346,64 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 							{
 								if (value.typename == "Flamethrower")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Infantry").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Infantry", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Antitank")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Heavy tank")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flame tank").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flame tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Heavy tank destroyer")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank destroyer").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank destroyer", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Super tank destroyer")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank destroyer").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank destroyer", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Super heavy tank")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Anti-tank Gun")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Armored car").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Armored car", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Machinegun")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Antitank").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Antitank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "SP gun")
 								{
 
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Machinegun").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Machinegun", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else if (value.typename == "Anti-tank Gun")
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Light tank").Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Light tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename).Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename, bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 							}
 							else
 							{
-								unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename).Value;
+								unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename, bot).Value;
 								bot.units.Add(unitDefinitionToAdd);
 							}
 						}
@@ -594,22 +594,19 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 	}
 
 	/// <summary>
-	/// Returns the first match of this type name whose nation matches any bot, or null when none
-	/// does.
+	/// Returns the first match of this type name whose nation is the given bot's, or null when none
+	/// is.
 	/// </summary>
-	public UnitDefinition? GetUnitDefinitionByTypeName(String typename)
+	public UnitDefinition? GetUnitDefinitionByTypeName(String typename, LocalPlayerSetup bot)
     {
         for (int i = 0; i < this.unitDefinitions.Length; i++)
         {
             UnitDefinition value = this.unitDefinitions[i];
             if (value.typename == typename)
             {
-				foreach (LocalPlayerSetup bot in matchSetup.localBots)
+				if (value.nation == bot.nation.nation)
 				{
-					if (value.nation == bot.nation.nation)
-					{
-						return value;
-					}
+					return value;
 				}
 			}
 		}

@@ -25,6 +25,22 @@ public class OfflineModesTests : EngineTest
 	}
 
 	[Fact]
+	public void EachBotMirrorsThePicksInItsOwnNation()
+	{
+		SingleBattleSelectUnits units = ToSingleUnits();
+		MatchSetup setup = (MatchSetup)Object.FindObjectOfType(typeof(MatchSetup));
+		// A second bot, of the player's nation (US), beside the GE bot.
+		LocalPlayerSetup second = new LocalPlayerSetup("ZBot2");
+		second.nation = setup.localPlayers[0].nation;
+		setup.localBots.Add(second);
+		// The US tank and infantry.
+		foreach (int entry in new[] { 0, 0, 3, 3 }) Press(units, "UnitScrollPanel/List", entry);
+		Press(units, "Cover/DoneButton");
+		Assert.Equal(new ushort[] { 0, 3 }, setup.localBots[0].units.Select(u => u.id));
+		Assert.Equal(new ushort[] { 10, 13 }, second.units.Select(u => u.id));
+	}
+
+	[Fact]
 	public void QuickPlayGivesBothSidesTheRandomMapsArmies()
 	{
 		UnityEngine.Random.generator = new System.Random(7);
