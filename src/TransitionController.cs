@@ -131,6 +131,7 @@ public class TransitionController : MonoBehaviour
 			}
 			else if (startedPlaying && !menuTransition.animation.isPlaying)
 			{
+				loadingComplete = false;
 				NGUITools.SetActive(menuTransition, false);
 				if (OnTransitionComplete != null)
 				{

@@ -82,8 +82,13 @@ public class MenusTests : EngineTest
 	public void StoreGoesBackToTheMenu()
 	{
 		Open("Store");
+		int ended = 0;
+		((TransitionController)UnityEngine.Object.FindObjectOfType(typeof(TransitionController))).OnTransitionComplete += () => ended++;
 		Click(Ui + "Panel/OthersStore(Clone)/menubutton");
 		Assert.Equal("FirstMenu", Application.loadedLevelName);
+		// The transition plays once over the new screen and ends once.
+		EngineHost.RunSeconds(2f);
+		Assert.Equal(1, ended);
 		Assert.Null(EngineHost.LastException);
 	}
 
