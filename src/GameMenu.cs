@@ -103,8 +103,8 @@ public class GameMenu : MonoBehaviour {
         NGUITools.SetActive(alarmPopup.gameObject, true);
         alarmPopup.setAlarmText(Localization.Localize("alarmpopup1"));
 
-        // These handlers also accumulate on every call.
-        alarmPopup.Done += delegate {
+        // No takes both handlers off again, so a later prompt does not run them too.
+        System.Action done = delegate {
             PlayerPrefs.DeleteKey("CampaignSide");
             PlayerPrefs.DeleteKey("CampaignMap");
             PlayerPrefs.DeleteKey("hardCampaign");
@@ -112,10 +112,15 @@ public class GameMenu : MonoBehaviour {
             TransitionController.TransitionForward();
             Application.LoadLevel(scene);
         };
+        alarmPopup.Done += done;
 
-        alarmPopup.Back += delegate {
+        System.Action back = null;
+        back = delegate {
+            alarmPopup.Done -= done;
+            alarmPopup.Back -= back;
             NGUITools.SetActive(alarmPopup.gameObject, false);
         };
+        alarmPopup.Back += back;
     }
 
     void OnlineButtonClick (GameObject go) {

@@ -248,6 +248,11 @@ public class MenusTests : EngineTest
 		Assert.Null(ShownPopup());
 		Assert.Equal("GameMenu", Application.loadedLevelName);
 		Assert.Equal(1, PlayerPrefs.GetInt("CampaignSide"));
+		// Yes to the tutorial prompt afterwards plays the tutorial only.
+		Click(Ui + "GameMenu/Singlebattlebutton");
+		Tap(Ui + "Popup/AlarmPopup(Clone)/YesButton");
+		Assert.Equal("TutorialPlay", Application.loadedLevelName);
+		Assert.Equal(1, PlayerPrefs.GetInt("CampaignSide"));
 	}
 
 	const string InGame = "/UI Root (2D)/Camera/4 Menu/InGameMenu/Holder/";
