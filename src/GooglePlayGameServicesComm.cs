@@ -57,7 +57,8 @@ public class GooglePlayGameServicesComm : MonoBehaviour, ICommunication
     void OnDestroy()
     {
         if (instance == this) instance = null;
-        disconnect();
+        // A copy destroyed in Awake never ran Start, so it has nothing to disconnect.
+        if (gameServicePlayer != null) disconnect();
 
         GPGMultiplayerManager.onDisconnectedFromRoomEvent -= playerLoggedOut;
         GPGMultiplayerManager.onLeftRoomEvent -= playerLoggedOut;
@@ -239,7 +240,7 @@ public class GooglePlayGameServicesComm : MonoBehaviour, ICommunication
         }
         else if (header == PacketType.GameOver)
         {
-        	Ready cmd = ByteUtils.ByteArrayToStructure<Ready>(bytes);
+        	GameOver cmd = ByteUtils.ByteArrayToStructure<GameOver>(bytes);
         	Turn turn = getTurn(cmd.turn);
             turn.commands.Add(cmd);
         }

@@ -117,6 +117,10 @@ public class OnlineTests : EngineTest
 		Assert.Equal(new byte[] { 0 }, comm.getLocalPlayerIds());
 		Assert.Equal(1, comm.getPlayerId("p_rival"));
 		Assert.Equal("Rival", comm.getPlayerName(1));
+		// The rival's game-over packet reaches its turn as a GameOver.
+		GPGMultiplayer.HostDeliver("p_rival", ByteUtils.StructToBytes(new GameOver { header = PacketType.GameOver, player = 1, turn = 1000 }));
+		EngineHost.Frame();
+		Assert.IsType<GameOver>(comm.getTurn(1000).commands[0]);
 		Assert.Null(EngineHost.LastException);
 	}
 
