@@ -76,12 +76,12 @@ public class CommandDataView : MonoBehaviour
 	            	damageHard.text = "+ " + (definition.damhard * 100).ToString() + "%";
 					
 					// format numbers inside the Damage Soft label
-	            	damageSoft.text = "+ " + (definition.damsoft * 100).ToString() + "%";
+	            	damageSoft.text = (definition.damsoft > 0 ? "+ " : "") + (definition.damsoft * 100).ToString() + "%";
 	        	} else {
 	            	damageHard.text = (definition.damhard * 100).ToString() + "%";
 					
 					// format numbers inside the Damage Soft label
-	            	damageSoft.text = (definition.damsoft * 100).ToString() + "%";
+	            	damageSoft.text = (definition.damsoft > 0 ? "+ " : "") + (definition.damsoft * 100).ToString() + "%";
 	        	}
 	        	
 				// format numbers inside the Cooldown label

@@ -30,13 +30,13 @@ public class SingleCampaignEnding : MonoBehaviour, IView
 	}
 
 	/// <summary>
-	/// The timer keeps running once it reaches zero, so Done is raised again on every frame after
-	/// that.
+	/// Update stops once the timer reaches zero, so Done is raised once.
 	/// </summary>
 	private void Update()
 	{
 		this.animationTimer -= Time.deltaTime;
 		if (this.animationTimer <= 0f) {
+			this.enabled = false;
 			this.Done();
 		}
 	}

@@ -72,9 +72,9 @@ public class UnitDataView : MonoBehaviour
 			namelabel.text =  Localization.Localize("name" + definition.id);
 			
 			// localized rating inside the Rate label
-			if(definition.rofrateoffirepersecond <= 0.30)
+			if(definition.rofrateoffirepersecond <= 0.30f)
 				rof.text = Localization.Localize("unitcommanddisplay5");
-			else if(definition.rofrateoffirepersecond >=0.31 && definition.rofrateoffirepersecond < 0.40)
+			else if(definition.rofrateoffirepersecond > 0.30f && definition.rofrateoffirepersecond < 0.40)
 				rof.text = Localization.Localize("unitcommanddisplay6");
 			else if(definition.rofrateoffirepersecond >= 0.4)
 				rof.text = Localization.Localize("unitcommanddisplay7");
