@@ -3,7 +3,7 @@ using System;
 
 /// <summary>
 /// An airstrike command that damages only targetUnit once per simulated second until its duration
-/// plus 0.25 s has passed.
+/// plus 0.25 s has passed or the target has gone.
 /// </summary>
 public class Airstrike : MonoBehaviour, IAI, ICommandAttack
 {
@@ -84,9 +84,13 @@ public class Airstrike : MonoBehaviour, IAI, ICommandAttack
 
 	public void ProcessTurn(float realTurnLength, float turnLength)
 	{
-		// Without a target neither timer advances, so OnDestroyed is never raised.
+		// A target that has gone (destroyed or off the field) ends the strike at once.
 		if(targetUnit == null)
 		{
+			if(OnDestroyed != null)
+			{
+				OnDestroyed(this);
+			}
 			return;
 		}
 

@@ -161,6 +161,13 @@ public class BattleTests : EngineTest, IDisposable
 		Assert.All(hits, h => Assert.Equal(target.id, h.targetid));
 		Assert.Equal(400 - 3 * 60, target.health);
 		Assert.Equal(400, beside.health);
+
+		// A strike on a tank that drives over the line ends all the same once the tank has gone.
+		BaseUnit tank = Deploy(bot, "Vehicle", 0, 30 - Scenes.BorderDistance);
+		Order(2, tank);
+		Assert.True(EngineHost.RunUntil(() => tank == null, 3f));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(Airstrike)));
+		Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(Airstrike)) == null, 4f));
 	}
 
 	[Fact]
