@@ -24,8 +24,8 @@ public class CameraShake : MonoBehaviour {
 
 		float screenAspect = (float) Screen.height / (float) Screen.width;
 
-		if(screenAspect > 1.5f) {
-			float newHeight = 1.5f / screenAspect;
+		if(screenAspect > 4f / 3f) {
+			float newHeight = 4f / 3f / screenAspect;
 			camera.rect = new Rect(0, (1 - newHeight)/ 2, 1f, newHeight);
 		} else {
 			camera.rect = new Rect(0, 0, 1f, 1f);

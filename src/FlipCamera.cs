@@ -6,11 +6,6 @@ public class FlipCamera : MonoBehaviour {
 	void Awake()
 	{
 		// Compensate for aspect ratio
-		camera.ResetWorldToCameraMatrix();
-		camera.ResetProjectionMatrix();
-		// Scaling both x and y by -1 in the projection turns the image upside down and mirrors it.
-		camera.projectionMatrix = camera.projectionMatrix * Matrix4x4.Scale( new Vector3( -1, -1, 1 ) );
-		
 		float ratio = (float) Screen.height / 
 			(float) Screen.width;
 		
@@ -29,5 +24,10 @@ public class FlipCamera : MonoBehaviour {
 			camera.rect = pixRect;
 		}
 		
+		// Set after the viewport, so the projection takes the viewport's aspect.
+		camera.ResetWorldToCameraMatrix();
+		camera.ResetProjectionMatrix();
+		// Scaling both x and y by -1 in the projection turns the image upside down and mirrors it.
+		camera.projectionMatrix = camera.projectionMatrix * Matrix4x4.Scale( new Vector3( -1, -1, 1 ) );
 	}
 }

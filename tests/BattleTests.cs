@@ -323,4 +323,20 @@ public class BattleTests : EngineTest, IDisposable
 		Assert.InRange(answer.transform.position.x, 160, 240);
 		Assert.InRange(answer.transform.position.z, 250, 350);
 	}
-}
+
+	[Fact]
+	public void CamerasKeepTheirPictureUndistortedOnATallScreen()
+	{
+		// A 640 x 1136 phone screen, which the host sets.
+		typeof(Screen).GetProperty("width").GetSetMethod(true).Invoke(null, new object[] { 640 });
+		typeof(Screen).GetProperty("height").GetSetMethod(true).Invoke(null, new object[] { 1136 });
+		Camera shaken = new GameObject("Shaken").AddComponent<Camera>(), flipped = new GameObject("Flipped").AddComponent<Camera>();
+		shaken.gameObject.AddComponent<CameraShake>();
+		flipped.gameObject.AddComponent<FlipCamera>();
+		EngineHost.Frame();
+		foreach (Camera camera in new[] { shaken, flipped })
+		{
+			Matrix4x4 projection = camera.projectionMatrix;
+			Assert.Equal(camera.pixelRect.width / camera.pixelRect.height, projection.m11 / projection.m00, 3);
+		}
+	}}
