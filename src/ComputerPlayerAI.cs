@@ -775,7 +775,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 		float distance = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South
 			? unit.transform.position.z : unit.transform.position.x;
 		distance = playerData.direction == AttackDirection.South
-			? Mathf.Abs(400f - distance) : Mathf.Abs(distance - 400f);
+			? Mathf.Abs(400f - distance) : Mathf.Abs(distance + 400f);
 		threateningFuzzyModule.Fuzzify("Distance", distance);
 		Vector2 unitPos = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South
 			? new Vector2(unit.transform.position.x, unit.transform.position.z)
