@@ -146,7 +146,7 @@ public sealed class VehicleAI : MonoBehaviour, IAI
 				{
 					// The minimum range is exclusive here but inclusive in the Fighting check, so
 					// a target at exactly the minimum is never picked yet would be kept.
-					if( ds > unitDefinition.rangehardmin && ds <= aihd )
+					if( u.alive && ds > unitDefinition.rangehardmin && ds <= aihd )
 					{
 						// Under cover fire every unit in range is collected and one is picked at
 						// random later, instead of the nearest.
@@ -163,7 +163,7 @@ public sealed class VehicleAI : MonoBehaviour, IAI
 				}
 				else
 				{
-					if( ds > unitDefinition.rangesoftmin && ds <= aisd )
+					if( u.alive && ds > unitDefinition.rangesoftmin && ds <= aisd )
 					{
 						if( this.unit.coverFire )
 						{
@@ -223,14 +223,14 @@ public sealed class VehicleAI : MonoBehaviour, IAI
 				}
 			}
 
-			// Remove targets that are not within proper range
+			// Remove targets that are dead or not within proper range
 			if( this.aiSoftTarget != null )
 			{
 				// Calculate the distance to the soft target
 				float ds = Vector3.Distance( this.transform.position, this.aiSoftTarget.transform.position ) * 0.1f;
 
-				// Drop the target when outside the weapon range
-				if( ds < unitDefinition.rangesoftmin || ds > unitDefinition.rangesoftmax )
+				// Drop the target when dead or outside the weapon range
+				if( !this.aiSoftTarget.alive || ds < unitDefinition.rangesoftmin || ds > unitDefinition.rangesoftmax )
 				{
 					this.aiSoftTarget = null;
 				}
@@ -240,8 +240,8 @@ public sealed class VehicleAI : MonoBehaviour, IAI
 				// Calculate the distance to the hard target
 				float ds = Vector3.Distance( this.transform.position, this.aiHardTarget.transform.position ) * 0.1f;
 
-				// Drop the target when outside the weapon range
-				if( ds < unitDefinition.rangehardmin || ds > unitDefinition.rangehardmax )
+				// Drop the target when dead or outside the weapon range
+				if( !this.aiHardTarget.alive || ds < unitDefinition.rangehardmin || ds > unitDefinition.rangehardmax )
 				{
 					this.aiHardTarget = null;
 				}

@@ -44,13 +44,14 @@ public class BattleTests : EngineTest, IDisposable
 		base.Dispose();
 	}
 
-	// What the controller sends for a HUD or computer drop; the unit lands when its turn is processed.
-	BaseUnit Deploy(Player side, string type, float x, float z)
+	// What the controller sends for a HUD or computer drop; the unit lands when its turn is processed (with no
+	// frames run, on the same turn as the next drop).
+	BaseUnit Deploy(Player side, string type, float x, float z, int frames = 3)
 	{
 		ushort id = side.data.nextUnitId++;
 		comm.txCmd(new CmdUnitDrop { header = PacketType.CmdUnitDrop, player = side.data.id, turn = loop.commandTurn, id = id,
 			type = Array.Find(side.data.selectedUnits, u => u.type == type).id, wx = (short)(x * 64), wz = (short)(z * 64) });
-		EngineHost.RunFrames(3);
+		EngineHost.RunFrames(frames);
 		return game.GetUnitById(id);
 	}
 
@@ -206,6 +207,40 @@ public class BattleTests : EngineTest, IDisposable
 		Assert.InRange(Time.time - first, 4.8f, 5.2f);
 		Assert.Equal(2u, me.summary.battlepoints);
 		Assert.Equal(0u, bot.summary.battlepoints);
+	}
+
+	[Fact]
+	public void UnitsLeaveADeadEnemyForTheLiveOnes()
+	{
+		StartBattle();
+		// A squad sinks to the ground only as it walks, and its reach against hard targets is short; giving
+		// cover fire, it seeks again after each shot, so it takes a target of each kind.
+		BaseUnit infantry = Deploy(me, "Infantry", 10, -60);
+		Order(11, infantry);
+		EngineHost.RunSeconds(2.5f);
+		// An enemy squad and a bunker, sabotaged so it holds its fire, in range of the squad, a tank and a bunker.
+		BaseUnit squad = Deploy(bot, "Infantry", -10, -10), bunker = Deploy(bot, "Stationary", 10, -10);
+		Order(8, bunker);
+		BaseUnit[] mine = { infantry, Deploy(me, "Vehicle", 20, -25), Deploy(me, "Stationary", -25, -35) };
+		Assert.True(EngineHost.RunUntil(() => Array.TrueForAll(mine, u => Sent<UnitState>(loop.commandTurn)
+			.Exists(s => s.id == u.id && s.softtarget == squad.id && s.hardtarget == bunker.id)), 3f));
+		// The squad dies (as under a shell); the bunker stays.
+		squad.health = 0;
+		int from = loop.commandTurn + 1;
+		EngineHost.RunSeconds(2f);
+		Assert.DoesNotContain(Sent<UnitAttack>(from), a => a.targetid == squad.id);
+		Assert.All(mine, u => Assert.Contains(Sent<UnitAttack>(from), a => a.id == u.id && a.targetid == bunker.id));
+
+		// A bunker that has just begun to seek as the squad beside it dies takes the live one beyond it.
+		BaseUnit dead = Deploy(bot, "Infantry", -250, 40), live = Deploy(bot, "Infantry", -190, 40);
+		from = loop.commandTurn;
+		ushort id = me.data.nextUnitId;
+		Deploy(me, "Stationary", -250, 0, 0);
+		Assert.True(EngineHost.RunUntil(() => Sent<UnitState>(from).Exists(s => s.id == id && s.state == (byte)StationaryUnit.StationaryState.Seeking), 2f));
+		dead.health = 0;
+		EngineHost.RunSeconds(2f);
+		Assert.DoesNotContain(Sent<UnitState>(from), s => s.id == id && s.softtarget == dead.id);
+		Assert.Contains(Sent<UnitState>(from), s => s.id == id && s.softtarget == live.id);
 	}
 
 	[Fact]
