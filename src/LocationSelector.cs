@@ -43,7 +43,8 @@ public class LocationSelector : MonoBehaviour, ISelector
 
   public Vector3 SelectionWorldPosition() {
     RaycastHit hit;
-    // The result is ignored. On a miss, hit stays default and its point is the zero vector.
+    // On a miss, hit stays default and its point is the zero vector; wasSelectionSuccessful refuses
+    // such a selection.
     Physics.Raycast(gameCamera.ViewportPointToRay(SelectionViewportPosition()), out hit);
     return hit.point;
   }
@@ -54,8 +55,9 @@ public class LocationSelector : MonoBehaviour, ISelector
 
   public bool wasSelectionSuccessful()
   {
-    // Always reports success. No ground or overlap check is made.
-    return true;
+    RaycastHit hit;
+    // Succeeds when the selection ray hits something. No overlap check is made.
+    return Physics.Raycast(gameCamera.ViewportPointToRay(SelectionViewportPosition()), out hit);
   }
   
   public void setColor(bool changeColor)

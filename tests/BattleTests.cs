@@ -125,6 +125,11 @@ public class BattleTests : EngineTest, IDisposable
 		Assert.False(Program.Drop(item, Program.HudPoint(hud, bunker.transform.position)));
 		Assert.Equal((ushort)(next + 1), me.data.nextUnitId);
 		Assert.Single(game.GetUnits());
+		// A shelling aimed where the ray hits no ground (the ground cut here to its west half).
+		BoxCollider ground = GameObject.Find("map1/Terrain").GetComponent<BoxCollider>();
+		ground.center = new Vector3(-250, -5, 0);
+		ground.size = new Vector3(500, 10, 1000);
+		Assert.False(Program.Drop(Command("mortar"), Program.HudPoint(hud, new Vector3(150, 0, 100))));
 	}
 
 	[Fact]
