@@ -77,7 +77,7 @@ public class VictoryLocation : MonoBehaviour
         for (int i = 0; i < numCommands; ++i)
         {
 			ICmd command = turn.commands[i];
-			if (command.Header == PacketType.Occupy)
+			if (command.Header == PacketType.Occupy && ((Occupy)command).id == id)
 			{
 				occupies.Add((Occupy)command);
 			}
@@ -90,9 +90,8 @@ public class VictoryLocation : MonoBehaviour
 
 		if (occupies.Count > 0)
 		{
-			// Draws one claim from all occupy commands in the turn, even those for other
-			// locations, and only acts if it names this one; the random draw happens each turn
-			// with claims, keeping clients in step.
+			// Draws one claim from this location's occupy commands in the turn; the random draw
+			// happens each turn with claims, keeping clients in step.
 			Occupy occupy = occupies[random.Next(occupies.Count)];
 			BaseUnit unit = gameController.GetUnitById(occupy.unit);
 

@@ -15,12 +15,12 @@ public class BattleTests : EngineTest, IDisposable
 	Player me, bot;
 	UIPlayerHUD hud;
 
-	// Seed 7 plays map1 with the player as US on the north-south axis, attacking north (+z). The computer
-	// stays paused unless asked for.
-	void StartBattle(bool computerPlays = false)
+	// Seed 7 plays map1 with the player as US on the north-south axis, attacking north (+z); seed 4 plays
+	// map16 (locations at x, z 120, 120 and -120, -120) the same way. The computer stays paused unless asked for.
+	void StartBattle(bool computerPlays = false, int seed = 7, string map = "map1")
 	{
 		EngineHost.TimeStep = 0.1f;
-		UnityEngine.Random.generator = new System.Random(7);
+		UnityEngine.Random.generator = new System.Random(seed);
 		PlayerPrefs.SetInt("Tutorial", 1);
 		Load("GameMenu");
 		EngineHost.Frame();
@@ -33,7 +33,7 @@ public class BattleTests : EngineTest, IDisposable
 		me = Array.Find(match.Players, p => !p.bot);
 		bot = Array.Find(match.Players, p => p.bot);
 		hud = (UIPlayerHUD)me.HUD;
-		Assert.Equal("map1", match.CurrentMapDefinition.map);
+		Assert.Equal(map, match.CurrentMapDefinition.map);
 		Assert.Equal(MapDirection.North, match.mapDirection);
 		if (!computerPlays) GameObject.Find("/BotAI").SendMessage("OnPauseGame");
 	}
@@ -215,6 +215,16 @@ public class BattleTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void UnitsEnteringTwoLocationsOnOneTurnTakeBoth()
+	{
+		StartBattle(seed: 4, map: "map16");
+		Deploy(me, "Infantry", 120, 120, 0);
+		Deploy(me, "Infantry", -120, -120);
+		Assert.True(EngineHost.RunUntil(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType(typeof(VictoryLocation)),
+			l => ((VictoryLocation)l).occupier == me.data), 5f));
+	}
+
+	[Fact]
 	public void UnitsLeaveADeadEnemyForTheLiveOnes()
 	{
 		StartBattle();
@@ -393,4 +403,5 @@ public class BattleTests : EngineTest, IDisposable
 			Matrix4x4 projection = camera.projectionMatrix;
 			Assert.Equal(camera.pixelRect.width / camera.pixelRect.height, projection.m11 / projection.m00, 3);
 		}
-	}}
+	}
+}
