@@ -406,11 +406,11 @@ public abstract class BaseUnit : MonoBehaviour
 
     public void removeUnitModifier(UnitModifier unitModifier)
     {
-        // This resets the side's flag even if another modifier from the same side is still active.
+        // The side's flag stays set while another modifier from the same side is still active.
         if (unitModifier.playerId != playerData.id) {
-            hasEnemyModifier = false;
+            hasEnemyModifier = unitModifiers.Exists(m => m != unitModifier && m.playerId != playerData.id);
         } else if (unitModifier.playerId == playerData.id) {
-            hasOwnModifier = false;
+            hasOwnModifier = unitModifiers.Exists(m => m != unitModifier && m.playerId == playerData.id);
         }
 
         unitModifiers.Remove (unitModifier);

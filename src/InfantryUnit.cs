@@ -100,7 +100,8 @@ public class InfantryUnit : BaseUnit
         cameraShake = Camera.main.GetComponent<CameraShake>();
         
         /* Start state */
-        State = InfantryState.Idle;
+        // The state field already starts at Idle, where the setter would see no change.
+        InitState();
     }
 
     #region Effects

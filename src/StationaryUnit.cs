@@ -70,7 +70,8 @@ public sealed class StationaryUnit : BaseUnit
 
         cameraShake = Camera.main.GetComponent<CameraShake>();
 
-		State = StationaryState.Idle;
+		// The state field already starts at Idle, where the setter would see no change.
+		InitState();
     }
 
     /// <summary>

@@ -93,7 +93,8 @@ public sealed class VehicleUnit : BaseUnit
 		
 		cameraShake = Camera.main.GetComponent<CameraShake>();
 
-		State = VehicleState.Idle;
+		// The state field already starts at Idle, where the setter would see no change.
+		InitState();
     }
 
     void SetupEffects()
@@ -414,9 +415,9 @@ public sealed class VehicleUnit : BaseUnit
                         showWeaponHardEffect();
 						if (turret != null)
 						{
-							// Recoil pushes along the turret's facing at the weapon's mount; this
-							// needs the hard weapon effect to exist.
-							rigidbody.AddForceAtPosition(turret.forward * rigidbody.mass * 350, weaponHardFX.transform.position);
+							// Recoil pushes back against the turret's facing at the weapon's mount;
+							// this needs the hard weapon effect to exist.
+							rigidbody.AddForceAtPosition(-turret.forward * rigidbody.mass * 350, weaponHardFX.transform.position);
 						}
 						else
 						{
