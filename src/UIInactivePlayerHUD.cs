@@ -89,7 +89,8 @@ public class UIInactivePlayerHUD : MonoBehaviour, IPlayerHUD
 				startTime = Time.time;
 			}
 
-			uint bpLeft = matchData.CurrentMapDefinition.battlepoints - player.summary.battlepoints;
+			// Points past the map target count as the target, so the unsigned subtraction cannot wrap.
+			uint bpLeft = matchData.CurrentMapDefinition.battlepoints - System.Math.Min(player.summary.battlepoints, matchData.CurrentMapDefinition.battlepoints);
 			// Ratio is 1 at 70% and 0 at the full target. For example, target 200 and 170 points
 			// give 30 left and ratio 0.5. Lower ratios blink faster, and Clamp01 hides the
 			// negative half of the sine.

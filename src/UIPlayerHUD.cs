@@ -166,9 +166,9 @@ public class UIPlayerHUD : MonoBehaviour, IGameCommander, IPlayerHUD {
 				startTime = Time.time;
 			}
 
-			// Unsigned subtraction; if points ever exceed the map target this wraps to a huge
-			// value instead of going negative.
-			uint diff = matchData.CurrentMapDefinition.battlepoints - player.summary.battlepoints;
+			// Unsigned subtraction; points past the map target count as the target, so it cannot
+			// wrap to a huge value.
+			uint diff = matchData.CurrentMapDefinition.battlepoints - System.Math.Min(player.summary.battlepoints, matchData.CurrentMapDefinition.battlepoints);
 			// Progress is the remaining share of the last 30 percent: with a target of 100 and 85
 			// points, diff is 15 and progress is 0.5.
 			float progress = diff / ((float)matchData.CurrentMapDefinition.battlepoints * 0.3f);

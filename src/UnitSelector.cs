@@ -97,6 +97,7 @@ public class UnitSelector : MonoBehaviour, ISelector
         // Target was not alive or we aren't intersted in this kind of unit.
         if (!livingObject.alive || (!scope.ignoreModifiers && isEnemyModifier) || (scope.noStationary && livingObject is StationaryUnit)) {
           lastTarget = null;
+          unitName.text = string.Empty;
         } else {
           Vector3 viewportPoint = gameCamera.WorldToViewportPoint (livingObject.transform.position);
           // z holds the distance from the game camera. It is zeroed before mapping into the UI
