@@ -114,8 +114,8 @@ public class CollectibleSpawner : MonoBehaviour
                                            Mathf.Lerp (area.min.z, area.max.z, (float)random.NextDouble ()))
                                        );
 
-            // AngleAxis takes degrees, so this yaw only ranges from 0 to about 6.28 degrees.
-            Quaternion randomXZRotation = Quaternion.AngleAxis ((float)random.NextDouble () * Mathf.PI * 2f, Vector3.up);
+            // AngleAxis takes degrees, so this yaw ranges over a full turn.
+            Quaternion randomXZRotation = Quaternion.AngleAxis ((float)random.NextDouble () * 360f, Vector3.up);
 
             RaycastHit hit;
             // Drops the point onto the ground below. With no hit, nothing spawns and a retry

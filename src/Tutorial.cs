@@ -136,8 +136,13 @@ public class Tutorial : MonoBehaviour {
     }
 
     private IEnumerator DelayedShow() {
-        // Each step stays hidden for three seconds after it is created before it appears.
+        // Each step stays hidden for three seconds after it is created before it appears; a step
+        // left within that time is not shown.
+        GameObject shownPrefab = currentStatePrefab;
         yield return new WaitForSeconds(3.0f);
+        if(shownPrefab != currentStatePrefab) {
+            yield break;
+        }
 
         NGUITools.SetActive(currentStatePrefab, true);
 
