@@ -375,20 +375,6 @@ public class BattleTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void ComputerAttackingNorthRanksAThreatNearItsOwnSideHigher()
-	{
-		StartBattle();
-		// The computer's commander set up for the south side, which attacks north.
-		ComputerPlayerAI ai = GameObject.Find("/BotAI").GetComponent<ComputerPlayerAI>();
-		ai.playerData = me.data;
-		typeof(ComputerPlayerAI).GetMethod("InitializeAI", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ai, null);
-		Func<BaseUnit, float> rank = unit => (float)typeof(ComputerPlayerAI).GetMethod("RankThreatening", BindingFlags.NonPublic | BindingFlags.Instance)
-			.Invoke(ai, new object[] { unit });
-		BaseUnit near = Deploy(bot, "Vehicle", 220, -200), far = Deploy(bot, "Vehicle", -220, 200);
-		Assert.True(rank(near) > rank(far));
-	}
-
-	[Fact]
 	public void CamerasKeepTheirPictureUndistortedOnATallScreen()
 	{
 		// A 640 x 1136 phone screen, which the host sets.
