@@ -12,7 +12,7 @@ public class LoadingView : MonoBehaviour {
 	private UISprite mapImage;
 	private UILabel mapName;
 	private UILabel mapTip;
-	private UISprite blackB;
+	private UISprite blackBackground;
 	private MapDefinition[] mapDefinitions;
 	private Animation[] animations;
 	private bool startedPlaying;
@@ -33,7 +33,7 @@ public class LoadingView : MonoBehaviour {
 		animations = GetComponentsInChildren<Animation>();
 		
 		matchSetup = (MatchSetup)FindObjectOfType(typeof(MatchSetup));
-		blackB = transform.Find ("Camera/Anchor/Background/blackbg").GetComponent<UISprite>();
+		blackBackground = transform.Find ("Camera/Anchor/Background/blackbg").GetComponent<UISprite>();
 		mapImage = transform.Find ("Camera/Anchor/Panel/Loading View/ImageHolder/MapImage").GetComponent<UISprite>();
 		mapName = transform.Find ("Camera/Anchor/Panel/Loading View/MapName").GetComponent<UILabel>();
 		mapTip = transform.Find ("Camera/Anchor/Panel/Loading View/MapNameTip").GetComponent<UILabel>();
@@ -64,7 +64,7 @@ public class LoadingView : MonoBehaviour {
 		NGUITools.SetActive(mapImage.gameObject, true);
 		NGUITools.SetActive(mapName.gameObject, true);
 		NGUITools.SetActive(mapTip.gameObject, true);
-		NGUITools.SetActive(blackB.gameObject, false);
+		NGUITools.SetActive(blackBackground.gameObject, false);
 		
 		MatchData matchData = (MatchData)FindObjectOfType(typeof(MatchData));
 		SetMapImage(matchData.CurrentMapDefinition.map);
