@@ -174,13 +174,11 @@ public class QuickPlay : MonoBehaviour
 		{
 			// The cast unwraps the nullable result, so an id with no matching definition throws
 			// here instead of adding an empty entry.
-			UnitDefinition u = (UnitDefinition)GetUnitDefinitionById(playerUnits[i]);
-			player.units.Add(u);
+			player.units.Add((UnitDefinition)GetUnitDefinitionById(playerUnits[i]));
 		}
 		for(int i = 0; i < playerCommands.Length; i++)
 		{
-			CommandDefinition c = (CommandDefinition)GetCommandDefinitionById(playerCommands[i]);
-			player.commands.Add(c);
+			player.commands.Add((CommandDefinition)GetCommandDefinitionById(playerCommands[i]));
 		}
     }
 	
@@ -191,13 +189,11 @@ public class QuickPlay : MonoBehaviour
     {
 		for(int i = 0; i < enemyUnits.Length; i++)
 		{
-			UnitDefinition u = (UnitDefinition)GetUnitDefinitionById(enemyUnits[i]);
-			bot.units.Add(u);
+			bot.units.Add((UnitDefinition)GetUnitDefinitionById(enemyUnits[i]));
 		}
 		for(int i = 0; i < enemyCommands.Length; i++)
 		{
-			CommandDefinition c = (CommandDefinition)GetCommandDefinitionById(enemyCommands[i]);
-			bot.commands.Add(c);
+			bot.commands.Add((CommandDefinition)GetCommandDefinitionById(enemyCommands[i]));
 		}
     }
 	
