@@ -100,8 +100,8 @@ public class UnitDataView : MonoBehaviour
 			type.text = Localization.Localize("typename" + definition.id);
 			
 			image.MakePixelPerfect();
-			// This setter runs every time Definition is assigned, so the halving compounds. After
-			// MakePixelPerfect resets the scale, assigning twice still gives half the native size.
+			// This setter runs every time Definition is assigned, but the halving does not compound:
+			// MakePixelPerfect resets the scale first, so assigning twice still gives half the native size.
 			image.transform.localPosition = new Vector3 (image.transform.localPosition.x ,image.transform.localPosition.y ,-0.5f );
 			image.transform.localScale *= 0.5f;
 		}
