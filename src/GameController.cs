@@ -87,7 +87,7 @@ public class GameController : MonoBehaviour
 	
 	void Start ()
 	{
-		communication = ((GameObject) GameObject.FindGameObjectWithTag ("Communication")).GetComponent(typeof(ICommunication)) as ICommunication;
+		communication = GameObject.FindGameObjectWithTag ("Communication").GetComponent(typeof(ICommunication)) as ICommunication;
 		
 		gameLoop = GetComponent<GameLoop>();
 		
@@ -438,7 +438,7 @@ public class GameController : MonoBehaviour
 			if (go) {
 				var ids = communication.getLocalPlayerIds();
 				foreach (var id in ids) {
-					communication.txCmd ((ICmd) new GameOver {
+					communication.txCmd (new GameOver {
 						header = PacketType.GameOver,
 						player = id,
 						turn = gameLoop.turn + 1
