@@ -259,7 +259,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 				float highestHealth = 0f;
 				BaseUnit bestUnit = null;
 				foreach (BaseUnit baseUnit in myUnitList) {
-					float unitHealth = (float) baseUnit.unitDefinition.health;
+					float unitHealth = baseUnit.unitDefinition.health;
 					// Only units below 45% health qualify. Among them, the one with the largest
 					// maximum health wins, not the most damaged. For example, 40/100 beats 10/50.
 					if (unitHealth > highestHealth && (float) baseUnit.health / (float) baseUnit.unitDefinition.health < 0.45f) {
@@ -880,7 +880,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 	// Ranking for charges
 
 	float RankCharge(BaseUnit unit) {
-		rankChargeFuzzyModule.Fuzzify("Speed", (float) unit.movement);
+		rankChargeFuzzyModule.Fuzzify("Speed", unit.movement);
 		// This uses the across-map coordinate, matching the "inline" sets built in
 		// SetupRankCharge. It is the opposite axis from the threat distance.
 		float distance = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South ? unit.transform.position.x : unit.transform.position.z;
