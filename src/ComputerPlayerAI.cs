@@ -271,15 +271,15 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 					DeployCommand(bestUnit.transform.position, commandDefinition, bestUnit);
 				}
 			} else if (id == (ushort) Command.Emp) {
-				float highestHealth = 0f;
+				float highestRank = 0f;
 				BaseUnit bestUnit = null;
 				foreach (BaseUnit baseUnit in otherUnitList) {
 					float unitRank = RankCharge(baseUnit);
 					if (baseUnit is StationaryUnit) {
 						continue;
 					}
-					if (unitRank > highestHealth) {
-						highestHealth = unitRank;
+					if (unitRank > highestRank) {
+						highestRank = unitRank;
 						bestUnit = baseUnit;
 					}
 				}
@@ -287,7 +287,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 					DeployCommand(bestUnit.transform.position, commandDefinition, bestUnit);
 				}
 			} else if (id == (ushort) Command.Flee) {
-				float highestHealth = 0f;
+				float highestRank = 0f;
 				BaseUnit bestUnit = null;
 				foreach (BaseUnit baseUnit in otherUnitList) {
 					float ownRank = RankCharge(baseUnit);
@@ -300,8 +300,8 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 					if (baseUnit is StationaryUnit) {
 						continue;
 					}
-					if (ownRank > highestHealth) {
-						highestHealth = ownRank;
+					if (ownRank > highestRank) {
+						highestRank = ownRank;
 						bestUnit = baseUnit;
 					}
 				}
@@ -363,7 +363,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 					DeployCommand(target, commandDefinition, bestUnit);
 				}
 			} else if (id == (ushort) Command.Trap) {
-				float highestHealth = 0f;
+				float highestRank = 0f;
 				BaseUnit bestUnit = null;
 				foreach (BaseUnit baseUnit in otherUnitList) {
 					float unitRank = 0f;
@@ -398,8 +398,8 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 							unitRank = RankUnitAgainstUnitDef(baseUnit, stationaryUnit.SoftTarget.unitDefinition);
 						}
 					}
-					if (unitRank > highestHealth) {
-						highestHealth = unitRank;
+					if (unitRank > highestRank) {
+						highestRank = unitRank;
 						bestUnit = baseUnit;
 					}
 				}
