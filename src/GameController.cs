@@ -428,14 +428,14 @@ public class GameController : MonoBehaviour
 	void CheckGameOver ()
 	{
 		if (gameState == GameState.Running) {
-			bool go = false;
+			bool limitReached = false;
 
 			var players = matchData.Players;
 			for (int i = 0; i < players.Length; i++) {
-				go |= players[i].summary.battlepoints >= matchData.CurrentMapDefinition.battlepoints;
+				limitReached |= players[i].summary.battlepoints >= matchData.CurrentMapDefinition.battlepoints;
 			}
 
-			if (go) {
+			if (limitReached) {
 				var ids = communication.getLocalPlayerIds();
 				foreach (var id in ids) {
 					communication.txCmd (new GameOver {
@@ -827,12 +827,12 @@ public class GameController : MonoBehaviour
 
 	void HandleCmdCommand (CmdCommand command, Player currPlayer)
 	{
-		var commandDefinitionKey = matchData.GetCommandDefinitionById (command.type);
-		if (commandDefinitionKey == null) {
+		var commandDefinition = matchData.GetCommandDefinitionById (command.type);
+		if (commandDefinition == null) {
 			return;
 		}
 		
-		CommandDefinition commandData = commandDefinitionKey.Value;
+		CommandDefinition commandData = commandDefinition.Value;
 				
 		// Create command.
 		if (commandData.prefab == "artystrike") {
