@@ -52,17 +52,17 @@ public class GameLoop: MonoBehaviour {
         {
         	byte playerId = communication.getPlayerId(setup.uniqueId);
         	
-        	ushort[] arrayId = new ushort[10];
-        	ushort[] commandId = new ushort[10];
+        	ushort[] unitIds = new ushort[10];
+        	ushort[] commandIds = new ushort[10];
         	
         	for(int i = 0; i < setup.units.Count; i++)
         	{
-        		arrayId[i] = setup.units[i].id;
+        		unitIds[i] = setup.units[i].id;
         	}
         	
         	for(int i = 0; i < setup.commands.Count; i++)
         	{
-        		commandId[i] = setup.commands[i].id;
+        		commandIds[i] = setup.commands[i].id;
         	}
         	
 		    PlayerSelections sel = new PlayerSelections 
@@ -71,9 +71,9 @@ public class GameLoop: MonoBehaviour {
 		        player = playerId,
 		        nation = setup.nation.id,
 		        unitCount = (byte) setup.units.Count,
-		        units = arrayId,
+		        units = unitIds,
 		        commandCount = (byte) setup.commands.Count,
-		        commands = commandId,
+		        commands = commandIds,
 		        randomSeed = (ushort) UnityEngine.Random.Range(0, 65535)
 		    };
         	
@@ -85,17 +85,17 @@ public class GameLoop: MonoBehaviour {
         {
         	byte playerId = communication.getPlayerId(setup.uniqueId);
         	
-        	ushort[] arrayId = new ushort[10];
-        	ushort[] commandId = new ushort[10];
+        	ushort[] unitIds = new ushort[10];
+        	ushort[] commandIds = new ushort[10];
         	
         	for(int i = 0; i < setup.units.Count; i++)
         	{
-        		arrayId[i] = setup.units[i].id;
+        		unitIds[i] = setup.units[i].id;
         	}
         	
         	for(int i = 0; i < setup.commands.Count; i++)
         	{
-        		commandId[i] = setup.commands[i].id;
+        		commandIds[i] = setup.commands[i].id;
         	}
         	
 		    PlayerSelections sel = new PlayerSelections 
@@ -104,9 +104,9 @@ public class GameLoop: MonoBehaviour {
 		        player = playerId,
 		        nation = setup.nation.id,
 		        unitCount = (byte) setup.units.Count,
-		        units = arrayId,
+		        units = unitIds,
 		        commandCount = (byte) setup.commands.Count,
-		        commands = commandId,
+		        commands = commandIds,
 		        randomSeed = (ushort) UnityEngine.Random.Range(0, 65535),
 		        bot = true
 		    };
