@@ -87,11 +87,11 @@ public class Artillery : MonoBehaviour, IAI, ICommandAttack
 		{
 			aiDamageTimer += 1;
 
-			Collider[] units = Physics.OverlapSphere(transform.position, (commandDefinition.radius*10.0f));
+			Collider[] colliders = Physics.OverlapSphere(transform.position, (commandDefinition.radius*10.0f));
 
-			foreach(Collider colider in units)
+			foreach(Collider collider in colliders)
 			{
-				BaseUnit unit = colider.GetComponent<BaseUnit>();
+				BaseUnit unit = collider.GetComponent<BaseUnit>();
 				if(unit == null)
 				{
 					continue;
