@@ -13,8 +13,8 @@ public class Border : MonoBehaviour {
 		// The direction comes from the object name up to its first space, matched
 		// case-insensitively. A name with no space makes IndexOf return -1 and Substring throw; an
 		// unmatched word makes Enum.Parse throw.
-		string name2 = name.Substring(0, name.IndexOf(' '));
-		direction = (AttackDirection)System.Enum.Parse(typeof(AttackDirection), name2, true);
+		string directionName = name.Substring(0, name.IndexOf(' '));
+		direction = (AttackDirection)System.Enum.Parse(typeof(AttackDirection), directionName, true);
 	}
 
 	void OnTriggerEnter(Collider collider) {
