@@ -22,9 +22,9 @@ public class CollectibleSpawner : MonoBehaviour
 
     void Awake ()
     {
-        GameObject gameObject = GameObject.FindGameObjectWithTag ("GameController");
-        gameController = gameObject.GetComponent<GameController> ();
-        gameLoop = gameObject.GetComponent<GameLoop> ();
+        GameObject gameControllerObject = GameObject.FindGameObjectWithTag ("GameController");
+        gameController = gameControllerObject.GetComponent<GameController> ();
+        gameLoop = gameControllerObject.GetComponent<GameLoop> ();
 
         communication = (ICommunication)GameObject.FindGameObjectWithTag ("Communication").GetComponent(typeof(ICommunication));
     }
@@ -123,8 +123,8 @@ public class CollectibleSpawner : MonoBehaviour
             if (Physics.Raycast (randomPointCoord, -Vector3.up, out hit)) {
                 randomXZRotation = randomXZRotation * Quaternion.FromToRotation(Vector3.up, hit.normal);
                     
-                GameObject gameObject = Instantiate (Resources.Load ("#Collectibles/" + definition.prefab), hit.point, randomXZRotation) as GameObject;
-                Collectible collectible = gameObject.GetComponent<Collectible> ();
+                GameObject collectibleObject = Instantiate (Resources.Load ("#Collectibles/" + definition.prefab), hit.point, randomXZRotation) as GameObject;
+                Collectible collectible = collectibleObject.GetComponent<Collectible> ();
                 collectible.definition = definition;
 
                 currentCollectible = collectible;
