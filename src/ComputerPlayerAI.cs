@@ -290,7 +290,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 				float highestRank = 0f;
 				BaseUnit bestUnit = null;
 				foreach (BaseUnit baseUnit in otherUnitList) {
-					float ownRank = RankCharge(baseUnit);
+					float unitRank = RankCharge(baseUnit);
 					if (baseUnit is InfantryUnit && (((InfantryUnit) baseUnit).State == InfantryUnit.InfantryState.Fighting || baseUnit.assault)) {
 						continue;
 					}
@@ -300,8 +300,8 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 					if (baseUnit is StationaryUnit) {
 						continue;
 					}
-					if (ownRank > highestRank) {
-						highestRank = ownRank;
+					if (unitRank > highestRank) {
+						highestRank = unitRank;
 						bestUnit = baseUnit;
 					}
 				}
@@ -415,13 +415,13 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 				float highestRank = 0f;
 				BaseUnit bestUnit = null;
 				foreach (BaseUnit baseUnit in otherUnitList) {
-					float ownRank = RankThreatening(baseUnit);
-					if (ownRank > highestRank) {
+					float unitRank = RankThreatening(baseUnit);
+					if (unitRank > highestRank) {
 						// Only enemies with no running handled timer qualify. This keeps the same
 						// unit from being delayed again right after a Flee, Trap, Delay or
 						// Redirect.
 						if (!handledUnitTimer.ContainsKey(baseUnit.id) || handledUnitTimer[baseUnit.id] <= 0f) {
-							highestRank = ownRank;
+							highestRank = unitRank;
 							bestUnit = baseUnit;
 						}
 					}
@@ -449,10 +449,10 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 				float highestRank = 0f;
 				BaseUnit bestUnit = null;
 				foreach (BaseUnit baseUnit in otherUnitList) {
-					float ownRank = RankThreatening(baseUnit);
-					if (ownRank > highestRank) {
+					float unitRank = RankThreatening(baseUnit);
+					if (unitRank > highestRank) {
 						if (!handledUnitTimer.ContainsKey(baseUnit.id) || handledUnitTimer[baseUnit.id] <= 0f) {
-							highestRank = ownRank;
+							highestRank = unitRank;
 							bestUnit = baseUnit;
 						}
 					}
