@@ -26,7 +26,7 @@ namespace FuzzyLib
         public float MaxBound { get { return m_dMaxBound; } }
 
         // Membership of value in this set, 0..1.
-        public abstract float CalculateDegreeOfMovement(float value);
+        public abstract float CalculateDegreeOfMembership(float value);
 
         public float DegreeOfMembership
         {
@@ -40,7 +40,7 @@ namespace FuzzyLib
         }
 
         // Consequent merge: keeps the larger of the current DOM and value.
-        public void MergeWithDegreeOfMovement(float value)
+        public void MergeWithDegreeOfMembership(float value)
         {
             if (value > m_dDOM)
                 DegreeOfMembership = value;

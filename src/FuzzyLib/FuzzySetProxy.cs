@@ -29,7 +29,7 @@ namespace FuzzyLib
 
         public override void MergeWithDOM(float value)
         {
-            m_Set.MergeWithDegreeOfMovement(value);
+            m_Set.MergeWithDegreeOfMembership(value);
         }
 
         // A new proxy to the same set, never a copy of the set: rules clone their terms and

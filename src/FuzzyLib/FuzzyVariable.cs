@@ -25,7 +25,7 @@ namespace FuzzyLib
         public void Fuzzify(float value)
         {
             foreach (FuzzySet set in m_MemberSets.Values)
-                set.DegreeOfMembership = set.CalculateDegreeOfMovement(value);
+                set.DegreeOfMembership = set.CalculateDegreeOfMembership(value);
         }
 
         // Average of the representative values weighted by DOM; 0 when no set fired.
@@ -53,7 +53,7 @@ namespace FuzzyLib
                 float x = m_dMinRange + samp * stepSize;
                 foreach (FuzzySet set in m_MemberSets.Values)
                 {
-                    float contribution = System.Math.Min(set.CalculateDegreeOfMovement(x), set.DegreeOfMembership);
+                    float contribution = System.Math.Min(set.CalculateDegreeOfMembership(x), set.DegreeOfMembership);
                     totalArea += contribution;
                     sumOfMoments += x * contribution;
                 }

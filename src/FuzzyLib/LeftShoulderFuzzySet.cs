@@ -17,7 +17,7 @@ namespace FuzzyLib
             m_dRightOffset = max - peak;
         }
 
-        public override float CalculateDegreeOfMovement(float value)
+        public override float CalculateDegreeOfMembership(float value)
         {
             // flat top, peak included, so (0, 0, 50) gives 1 at 0
             if ((value <= m_dPeakPoint) && (value >= (m_dPeakPoint - m_dLeftOffset)))

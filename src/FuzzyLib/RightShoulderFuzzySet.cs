@@ -38,8 +38,8 @@ namespace FuzzyLib
         /// may return 1 if both are zero
         /// </summary>
         /// <param name="value">value to calculate</param>
-        /// <returns>Degree of movement </returns>
-        public override float CalculateDegreeOfMovement(float value)
+        /// <returns>Degree of membership </returns>
+        public override float CalculateDegreeOfMembership(float value)
         {
             // make sure not to devide by 0
             

@@ -35,7 +35,7 @@ namespace FuzzyLib
         /// </summary>
         /// <param name="value">value to calculate</param>
         /// <returns>Degree of membership for the requested variable</returns>
-        public override float CalculateDegreeOfMovement(float value)
+        public override float CalculateDegreeOfMembership(float value)
         {
             // find DOM if left of center
             if ((value >= (m_dMidPoint - m_dLeftOffset)) && (value <= (m_dMidPoint + m_dRightOffset)))

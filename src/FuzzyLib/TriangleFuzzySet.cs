@@ -17,7 +17,7 @@ namespace FuzzyLib
             m_dRightOffset = max - peak;
         }
 
-        public override float CalculateDegreeOfMovement(float value)
+        public override float CalculateDegreeOfMembership(float value)
         {
             // a zero offset (e.g. 1, 1.5, 1.5) still gives 1 at the peak
             if (value == m_dPeakPoint)

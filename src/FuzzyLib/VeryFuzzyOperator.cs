@@ -44,7 +44,7 @@ namespace FuzzyLib
         {
             // Used as a consequent, the incoming value is squared too. For example, 0.8 merges as
             // 0.64.
-            m_Set.MergeWithDegreeOfMovement(value * value);
+            m_Set.MergeWithDegreeOfMembership(value * value);
         }
 
         /// <summary>
