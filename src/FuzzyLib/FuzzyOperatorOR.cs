@@ -25,10 +25,10 @@ namespace FuzzyLib
             }
         }
 
-        public override void ClearDegreOfMembership()
+        public override void ClearDegreeOfMembership()
         {
             foreach (FuzzyTerm term in m_Terms)
-                term.ClearDegreOfMembership();
+                term.ClearDegreeOfMembership();
         }
 
         public override void MergeWithDOM(float value)

@@ -41,7 +41,7 @@ namespace FuzzyLib
         public void SetConfidenceOfConsequentToZero()
         {
             // FuzzyModule calls this before every evaluation round, so merges start from zero.
-            _consequence.ClearDegreOfMembership();
+            _consequence.ClearDegreeOfMembership();
         }
 
         /// <summary>

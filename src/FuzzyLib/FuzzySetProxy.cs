@@ -22,7 +22,7 @@ namespace FuzzyLib
             get { return m_Set.DegreeOfMembership; }
         }
 
-        public override void ClearDegreOfMembership()
+        public override void ClearDegreeOfMembership()
         {
             m_Set.Clear();
         }

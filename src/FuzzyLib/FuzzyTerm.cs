@@ -17,7 +17,7 @@ namespace FuzzyLib
         /// <summary>
         /// Clears the DOM of the Term
         /// </summary>
-        public abstract void ClearDegreOfMembership();
+        public abstract void ClearDegreeOfMembership();
 
         /// <summary>
         /// Merges the arguments with its current DOM

@@ -30,7 +30,7 @@ namespace FuzzyLib
         /// <summary>
         /// Clears the Degree of the proxy -> delegation
         /// </summary>
-        public override void ClearDegreOfMembership()
+        public override void ClearDegreeOfMembership()
         {
             // Clears the wrapped set itself, so anything else holding that set sees it cleared.
             m_Set.Clear();
