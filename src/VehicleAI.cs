@@ -120,10 +120,10 @@ public sealed class VehicleAI : MonoBehaviour, IAI
 
 			// Candidate distances start at each maximum range, so only units within range can
 			// replace them and the nearest one wins.
-			BaseUnit aihn = null, aisn = null;
-			float aihd = unitDefinition.rangehardmax, aisd = unitDefinition.rangesoftmax;
-			List<BaseUnit> aisns = new List<BaseUnit>();
-			List<BaseUnit> aihns = new List<BaseUnit>();
+			BaseUnit nearestHard = null, nearestSoft = null;
+			float nearestHardDistance = unitDefinition.rangehardmax, nearestSoftDistance = unitDefinition.rangesoftmax;
+			List<BaseUnit> softCandidates = new List<BaseUnit>();
+			List<BaseUnit> hardCandidates = new List<BaseUnit>();
 
 			// Iterate the colliders checking what they are and whether worth considering
 			for( int c = 0; c < colliders.Length; ++c )
@@ -146,33 +146,33 @@ public sealed class VehicleAI : MonoBehaviour, IAI
 				{
 					// The minimum range is exclusive here but inclusive in the Fighting check, so
 					// a target at exactly the minimum is never picked yet would be kept.
-					if( u.alive && ds > unitDefinition.rangehardmin && ds <= aihd )
+					if( u.alive && ds > unitDefinition.rangehardmin && ds <= nearestHardDistance )
 					{
 						// Under cover fire every unit in range is collected and one is picked at
 						// random later, instead of the nearest.
 						if( this.unit.coverFire )
 						{
-							aihns.Add( u );
+							hardCandidates.Add( u );
 						}
 						else
 						{
-							aihd = ds;
-							aihn = u;
+							nearestHardDistance = ds;
+							nearestHard = u;
 						}
 					}
 				}
 				else
 				{
-					if( u.alive && ds > unitDefinition.rangesoftmin && ds <= aisd )
+					if( u.alive && ds > unitDefinition.rangesoftmin && ds <= nearestSoftDistance )
 					{
 						if( this.unit.coverFire )
 						{
-							aisns.Add( u );
+							softCandidates.Add( u );
 						}
 						else
 						{
-							aisd = ds;
-							aisn = u;
+							nearestSoftDistance = ds;
+							nearestSoft = u;
 						}
 					}
 				}
@@ -182,22 +182,22 @@ public sealed class VehicleAI : MonoBehaviour, IAI
 			// assigned.
 			if( this.unit.coverFire )
 			{
-				if( aisns.Count > 0 )
+				if( softCandidates.Count > 0 )
 				{
-					this.aiSoftTarget = aisns[Random.Range( 0, aisns.Count )];
+					this.aiSoftTarget = softCandidates[Random.Range( 0, softCandidates.Count )];
 				}
 
-				if( aihns.Count > 0 )
+				if( hardCandidates.Count > 0 )
 				{
-					this.aiHardTarget = aihns[Random.Range( 0, aihns.Count )];
+					this.aiHardTarget = hardCandidates[Random.Range( 0, hardCandidates.Count )];
 				}
 			}
 			else
 			{
 				// Without cover fire the targets are replaced even when null, which clears stale
 				// targets.
-				this.aiSoftTarget = aisn;
-				this.aiHardTarget = aihn;
+				this.aiSoftTarget = nearestSoft;
+				this.aiHardTarget = nearestHard;
 			}
 
 			// Continue to fighting to any enemy for either soft or hard
