@@ -244,12 +244,12 @@ public class InfantryUnit : BaseUnit
                     playAnimations("fire soft");
                     showWeaponSoftEffect ();
 
-                    Vector3 randomVector = transform.position - softTarget.transform.position;
+                    Vector3 dir = transform.position - softTarget.transform.position;
                     // Impact effects appear 40 units above the target and face back toward the
                     // shooter.
                     soldiers [Random.Range (0, soldiers.Length)].softHitFX.Play (
                         softTarget.transform.position + Vector3.up * 40f,
-                        Quaternion.LookRotation (randomVector)
+                        Quaternion.LookRotation (dir)
                     );
                 }
             }
@@ -261,10 +261,10 @@ public class InfantryUnit : BaseUnit
                     playAnimations("fire hard");
                     showWeaponHardEffect ();
 
-                    Vector3 randomVector = transform.position - hardTarget.transform.position;
+                    Vector3 dir = transform.position - hardTarget.transform.position;
                     soldiers [Random.Range (0, soldiers.Length)].hardHitFX.Play (
                         hardTarget.transform.position + Vector3.up * 40f, 
-                        Quaternion.LookRotation (randomVector)
+                        Quaternion.LookRotation (dir)
                     );
                 }
             }
