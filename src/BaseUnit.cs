@@ -255,7 +255,7 @@ public abstract class BaseUnit : MonoBehaviour
         for (int i = unitModifiers.Count - 1; i >= 0; i--) {
             UnitModifier modifier = unitModifiers[i];
 
-            // This only affects the stored modifier if UnitModifier is a reference type.
+            // UnitModifier is a class, so this counts down the stored modifier itself.
             modifier.durationTimer -= Time.deltaTime;
             if (modifier.durationTimer < 0f) {
                 removeUnitModifier (modifier);
