@@ -311,17 +311,17 @@ public class OnlineSummary : MonoBehaviour, IView
 		
 		var pivotAmount = listItemPivotPoints.transform.Find("Amount").GetComponent<UILabel>();
 		pivotAmount.text = player.summary.victoryLocations.ToString();
-		var pivotPontType = listItemPivotPoints.transform.Find("TypeName").GetComponent<UILabel>();
-		pivotPontType.text = "Victory locations[FFFFFF] captured [-]";
+		var pivotPointType = listItemPivotPoints.transform.Find("TypeName").GetComponent<UILabel>();
+		pivotPointType.text = "Victory locations[FFFFFF] captured [-]";
 		
 		var listItemEnemyLinesCrossed = NGUITools.AddChild(listView.gameObject,listItemPrefab);
 		TransformExtension.Reset(listItemEnemyLinesCrossed.transform);
-		var spritEnemyLinesCrossed = listItemEnemyLinesCrossed.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
+		var spriteEnemyLinesCrossed = listItemEnemyLinesCrossed.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
 		if(player.data.nation.id == (int)Nation.GE)
 		{
-			spritEnemyLinesCrossed.spriteName = "ge_crossing_enemy_line";
+			spriteEnemyLinesCrossed.spriteName = "ge_crossing_enemy_line";
 		}else if(player.data.nation.id == (int)Nation.US){
-			spritEnemyLinesCrossed.spriteName = "us_crossing_enemy_line";
+			spriteEnemyLinesCrossed.spriteName = "us_crossing_enemy_line";
 		}
 		var enemyLinesCrossedAmount = listItemEnemyLinesCrossed.transform.Find("Amount").GetComponent<UILabel>();
 		enemyLinesCrossedAmount.text = player.summary.enemyLinesCrossed.ToString();
