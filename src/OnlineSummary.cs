@@ -241,7 +241,7 @@ public class OnlineSummary : MonoBehaviour, IView
 		// this match's points.
 		long battlepoints = 0;
 		for(int i=0;i<matchData.NationDefinitions.Length;++i){
-			NationDefinition nation = (NationDefinition)matchData.NationDefinitions[i];
+			NationDefinition nation = matchData.NationDefinitions[i];
 			
 			var stat = new PlayerStatistics(nation);
 			stat.load();
