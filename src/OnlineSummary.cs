@@ -34,11 +34,11 @@ public class OnlineSummary : MonoBehaviour, IView
 		this.achievements = (Achievements) FindObjectOfType(typeof(Achievements));
 		
 		// Players 0 and 1 are assumed to exist; isLocal decides which one belongs to this device.
-		var localPlayer = matchData.GetPlayerById(0);
-		var remotePlayer = matchData.GetPlayerById(1);
+		var player0 = matchData.GetPlayerById(0);
+		var player1 = matchData.GetPlayerById(1);
 		
-		var localBpScore = localPlayer.summary.battlepoints;
-		var remoteBpScore = remotePlayer.summary.battlepoints;
+		var player0BpScore = player0.summary.battlepoints;
+		var player1BpScore = player1.summary.battlepoints;
 		
 		
 		// A tie goes to player 0. If player 0 is remote, the local side wins only with strictly
@@ -46,29 +46,29 @@ public class OnlineSummary : MonoBehaviour, IView
 		bool localWins = false;
 		if(matchData.communicationError){
 			localWins = false;
-		}else if(localPlayer.isLocal){
-			localWins = localBpScore >= remoteBpScore;
+		}else if(player0.isLocal){
+			localWins = player0BpScore >= player1BpScore;
 		}else{
-			localWins = localBpScore < remoteBpScore;
+			localWins = player0BpScore < player1BpScore;
 		}
 		
 		// The local player always fills the "Player1" slot. A communication error gives no winner,
 		// so no score is doubled.
-		if(localPlayer.isLocal){
-			this.SetupUI(localPlayer,"Player1",localWins && !matchData.communicationError );
-			this.SetupUI(remotePlayer,"Player2",!localWins && !matchData.communicationError );
+		if(player0.isLocal){
+			this.SetupUI(player0,"Player1",localWins && !matchData.communicationError );
+			this.SetupUI(player1,"Player2",!localWins && !matchData.communicationError );
 		
 			// The winner's battle points are doubled. For example, 150 BP on a win is reported as
 			// 300.
-			Everyplay.SetMetadata("localScore",localPlayer.summary.battlepoints * (uint)(localWins && !matchData.communicationError ? 2 : 1));
-			Everyplay.SetMetadata("opponentScore",remotePlayer.summary.battlepoints * (uint)(!localWins && !matchData.communicationError ? 2 : 1));
+			Everyplay.SetMetadata("localScore",player0.summary.battlepoints * (uint)(localWins && !matchData.communicationError ? 2 : 1));
+			Everyplay.SetMetadata("opponentScore",player1.summary.battlepoints * (uint)(!localWins && !matchData.communicationError ? 2 : 1));
 			
 		}else{
-			this.SetupUI(remotePlayer,"Player1",localWins && !matchData.communicationError );
-			this.SetupUI(localPlayer,"Player2",!localWins && !matchData.communicationError );
+			this.SetupUI(player1,"Player1",localWins && !matchData.communicationError );
+			this.SetupUI(player0,"Player2",!localWins && !matchData.communicationError );
 			
-			Everyplay.SetMetadata("localScore", remotePlayer.summary.battlepoints * (uint)(localWins && !matchData.communicationError ? 2 : 1));
-			Everyplay.SetMetadata("opponentScore", localPlayer.summary.battlepoints * (uint)(!localWins && !matchData.communicationError ? 2 : 1));
+			Everyplay.SetMetadata("localScore", player1.summary.battlepoints * (uint)(localWins && !matchData.communicationError ? 2 : 1));
+			Everyplay.SetMetadata("opponentScore", player0.summary.battlepoints * (uint)(!localWins && !matchData.communicationError ? 2 : 1));
 			
 		}
 		
@@ -97,7 +97,7 @@ public class OnlineSummary : MonoBehaviour, IView
 		
 		// Statistics are saved before achievements are evaluated, so new unlocks can see this
 		// match's totals.
-		this.SetStatistics(localPlayer.isLocal ? localPlayer : remotePlayer, localWins && !matchData.communicationError);
+		this.SetStatistics(player0.isLocal ? player0 : player1, localWins && !matchData.communicationError);
 		
 		this.SubmitScoreToGameCenter();
 		
