@@ -31,7 +31,7 @@ public class Online : MonoBehaviour
     ICommunication communication;
     State _state;
 
-    private LocalPlayerSetup Player;
+    private LocalPlayerSetup localPlayer;
 
     void Awake()
     {
@@ -80,9 +80,9 @@ public class Online : MonoBehaviour
     void SetupPlayer()
     {
         // The Play Games player id is a first id; FindingMatch later swaps in the participant id.
-        this.Player = new LocalPlayerSetup(PlayGameServices.getLocalPlayerInfo().playerId);
-        matchSetup.localPlayers.Add(this.Player);
-        communication.registerLocalPlayer(this.Player.uniqueId);
+        this.localPlayer = new LocalPlayerSetup(PlayGameServices.getLocalPlayerInfo().playerId);
+        matchSetup.localPlayers.Add(this.localPlayer);
+        communication.registerLocalPlayer(this.localPlayer.uniqueId);
     }
 
     void HideState(State nextState)
@@ -161,7 +161,7 @@ public class Online : MonoBehaviour
             {
                 // The participant id is known only once a match exists, so it replaces the earlier
                 // id here.
-                this.Player.SetUniqueId(GPGMultiplayer.getCurrentPlayerParticipantId());
+                this.localPlayer.SetUniqueId(GPGMultiplayer.getCurrentPlayerParticipantId());
                 communication.registerLocalPlayer(GPGMultiplayer.getCurrentPlayerParticipantId());
                 communication.setupPlayersAndStart();
             };
