@@ -26,14 +26,14 @@ public class UIDeployementArea : MonoBehaviour
 
 		// Converts screen pixels to UIRoot units. For example, manualHeight 768 on a camera 1536
 		// pixels high gives 0.5.
-		float botchedScale = mRoot.manualHeight / uiCamera.pixelRect.height;
+		float pixelToUIScale = mRoot.manualHeight / uiCamera.pixelRect.height;
 		
 		BoxCollider collider = GetComponent<BoxCollider>();
 		// Offsets the collider upward by half its height so it grows up from the object's origin.
 		collider.center = new Vector3(0,areaHeight*0.5f,0);
 
 		// Size is specified in pixel values 
-		collider.size = new Vector3(Screen.width * botchedScale, areaHeight, 1);
+		collider.size = new Vector3(Screen.width * pixelToUIScale, areaHeight, 1);
 		
 		// Requires a UIScrollMenu somewhere under this object's parent.
 		scrollMenu = transform.parent.GetComponentInChildren<UIScrollMenu>();
