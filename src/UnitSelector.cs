@@ -91,11 +91,11 @@ public class UnitSelector : MonoBehaviour, ISelector
         BaseUnit livingObject = closestUnitCollider.GetComponent<BaseUnit> ();
         // True for a unit with its own modifier on scope.playerLayer, or with an enemy modifier on
         // another layer. Such units are rejected unless ignoreModifiers is set.
-        bool isEnemyModifier = livingObject.hasOwnModifier && livingObject.playerData.layer == scope.playerLayer ||
+        bool modifiedByPlayer = livingObject.hasOwnModifier && livingObject.playerData.layer == scope.playerLayer ||
                                livingObject.hasEnemyModifier && livingObject.playerData.layer != scope.playerLayer;
 
         // Target was not alive or we aren't intersted in this kind of unit.
-        if (!livingObject.alive || (!scope.ignoreModifiers && isEnemyModifier) || (scope.noStationary && livingObject is StationaryUnit)) {
+        if (!livingObject.alive || (!scope.ignoreModifiers && modifiedByPlayer) || (scope.noStationary && livingObject is StationaryUnit)) {
           lastTarget = null;
           unitName.text = string.Empty;
         } else {
