@@ -29,7 +29,7 @@ public class AiSelector : ISelector
     return wasSuccessful;
   }
   
-  public void setColor(bool changeColor)
+  public void setColor(bool valid)
   {
   }
 }

@@ -73,7 +73,7 @@ public class DragSelector : MonoBehaviour, ISelector
     return areaIsFree;
   }
   
-  public void setColor(bool changeColor)
+  public void setColor(bool valid)
   {
   }
 

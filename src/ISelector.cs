@@ -11,5 +11,5 @@ public interface ISelector
 	/// </summary>
 	bool wasSelectionSuccessful();
 	
-	void setColor(bool changeColor);
+	void setColor(bool valid);
 }

@@ -60,19 +60,19 @@ public class LocationSelector : MonoBehaviour, ISelector
     return Physics.Raycast(gameCamera.ViewportPointToRay(SelectionViewportPosition()), out hit);
   }
   
-  public void setColor(bool changeColor)
+  public void setColor(bool valid)
   {
     // Change target color.
     if (targetSprite != null) {
-      // White when changeColor is true, red otherwise, both at half opacity.
-      Color newColor = changeColor ? Color.white : Color.red; 
+      // White when valid is true, red otherwise, both at half opacity.
+      Color newColor = valid ? Color.white : Color.red; 
       newColor.a = .5f;
       targetSprite.color = newColor;
     }
 
     // Change line color.
     if (lineSprite != null) {
-      Color newColor = changeColor ? Color.white : Color.red; 
+      Color newColor = valid ? Color.white : Color.red; 
       newColor.a = .5f;
       lineSprite.color = newColor;
     }

@@ -142,11 +142,11 @@ public class UnitSelector : MonoBehaviour, ISelector
     return lastTarget != null;
   }
   
-  public void setColor(bool changeColor)
+  public void setColor(bool valid)
   {
     // Change target color.
     if (targetSprite != null) {
-      Color newColor = changeColor ? Color.white : Color.red;
+      Color newColor = valid ? Color.white : Color.red;
       newColor.a = .5f;
       targetSprite.color = newColor;
 
@@ -156,14 +156,14 @@ public class UnitSelector : MonoBehaviour, ISelector
 
     // Change line color.
     if (lineSprite != null) {
-      Color newColor = changeColor ? Color.white : Color.red; 
+      Color newColor = valid ? Color.white : Color.red; 
       newColor.a = .5f;
       lineSprite.color = newColor;
     }
     
     // Change unit color.
     if (unitSprite != null) {
-      Color newColor = changeColor ? Color.white : Color.red; 
+      Color newColor = valid ? Color.white : Color.red; 
       newColor.a = .5f;
       unitSprite.color = newColor;
     }
