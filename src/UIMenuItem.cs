@@ -61,7 +61,7 @@ public abstract class UIMenuItem : MonoBehaviour
 		arrows = selectionIndicator.transform.Find("Arrows").GetComponent<UISprite>();
 		circle = selectionIndicator.transform.Find("Circle").GetComponent<UISprite>();
 		
-		cooldownGO = spriteHolderTransform.Find("cooldownGO/Cooldown Sprite").gameObject as GameObject;
+		cooldownGO = spriteHolderTransform.Find("cooldownGO/Cooldown Sprite").gameObject;
 		cooldownIcon = spriteHolderTransform.Find("cooldownGO/Cooldown Sprite").GetComponent<UISprite>();
 		cooldownIconColor = cooldownIcon.color;
 		

@@ -93,7 +93,7 @@ public class UIPlayerHUD : MonoBehaviour, IGameCommander, IPlayerHUD {
 		victoryLabel.color = Color.clear;
 
 		// Set nation icon to bar
-		UISprite nationIcon = (UISprite)battlepointsTransform.Find("Side Icon Holder/Side Icon").GetComponent<UISprite>();
+		UISprite nationIcon = battlepointsTransform.Find("Side Icon Holder/Side Icon").GetComponent<UISprite>();
 		nationIcon.spriteName = playerData.nation.scorebaricon;
 		nationIcon.color = player.sideColor;	
 

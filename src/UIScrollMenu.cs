@@ -98,7 +98,7 @@ public class UIScrollMenu : MonoBehaviour {
 		UIRoot ur = NGUITools.FindInParents<UIRoot>(gameObject);
 		// This ratio converts screen pixels into UIRoot virtual units, so the collider and the
 		// scrolling test use the same units as cellWidth.
-		float ratio = ur.manualHeight / (float)cam.pixelRect.height;
+		float ratio = ur.manualHeight / cam.pixelRect.height;
 
 		// Set up our collider
 		BoxCollider thisBoxCollider = GetComponent<BoxCollider>();
