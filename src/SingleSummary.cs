@@ -116,11 +116,11 @@ public class SingleSummary: MonoBehaviour, IView
 		root.GetComponent<UIGrid>().Reposition();
 	}
 	
-	private void checkBP(Player player ) {
+	private void checkPlayer1BP(Player player ) {
 		player1BP = player.summary.battlepoints;
 	}
 	
-	private void checkBPTwo(Player player) {
+	private void checkPlayer2BP(Player player) {
 		player2BP = player.summary.battlepoints;
 	}
 	
