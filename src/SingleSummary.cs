@@ -294,27 +294,27 @@ public class SingleSummary: MonoBehaviour, IView
 		
 		// The victory-locations row reuses the line-crossing icon for the nation. Nation ids other
 		// than 0 or 1 leave the icon unset.
-		GameObject summaryItemUnits = NGUITools.AddChild(grid.gameObject, listItemPrefab);
+		GameObject summaryItemLocations = NGUITools.AddChild(grid.gameObject, listItemPrefab);
 				
-		summaryItemUnits.transform.Reset();
+		summaryItemLocations.transform.Reset();
 		
-		UISprite iconUnits = summaryItemUnits.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
+		UISprite iconLocations = summaryItemLocations.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
 		if(player.data.nation.id == 0)
 		{
-			iconUnits.spriteName = "ge_crossing_enemy_line";
+			iconLocations.spriteName = "ge_crossing_enemy_line";
 		} else if (player.data.nation.id == 1)
 		{
-			iconUnits.spriteName = "us_crossing_enemy_line";
+			iconLocations.spriteName = "us_crossing_enemy_line";
 		}
 		
-		UILabel amountLabelUnits =  summaryItemUnits.transform.Find("Amount").GetComponent<UILabel>();
+		UILabel amountLabelLocations =  summaryItemLocations.transform.Find("Amount").GetComponent<UILabel>();
 
-	    amountLabelUnits.text = player.summary.victoryLocations.ToString();
+	    amountLabelLocations.text = player.summary.victoryLocations.ToString();
 		
-		UILabel typenameLabelUnits= summaryItemUnits.transform.Find("TypeName").GetComponent<UILabel>();
+		UILabel typenameLabelLocations= summaryItemLocations.transform.Find("TypeName").GetComponent<UILabel>();
 
 		
-		typenameLabelUnits.text = Localization.Localize("summary9");
+		typenameLabelLocations.text = Localization.Localize("summary9");
 		
 		
 		GameObject summaryItemLines = NGUITools.AddChild(grid.gameObject, listItemPrefab);
