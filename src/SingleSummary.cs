@@ -87,10 +87,10 @@ public class SingleSummary: MonoBehaviour, IView
 		achievements.GetNewUnlockedAchievements();
 	}
 
-	void HandleAchievementsDone (List<string> obj)
+	void HandleAchievementsDone (List<string> identifiers)
 	{
 		Transform root = transform.Find("UnlockScrollPanel/List");
-		foreach(var identifier in obj)
+		foreach(var identifier in identifiers)
 		{
 			AchievementDefinition definition;
 			// Identifiers with no known definition are skipped rather than shown.
