@@ -576,8 +576,7 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 	{
 		Vector3 localScale = sprite.transform.localScale;
 		sprite.MakePixelPerfect();
-		Transform spriteTransform = sprite.transform;
-		spriteTransform.localScale = spriteTransform.localScale * Mathf.Min(localScale.y / sprite.transform.localScale.y, localScale.x / sprite.transform.localScale.x);
+		sprite.transform.localScale *= Mathf.Min(localScale.y / sprite.transform.localScale.y, localScale.x / sprite.transform.localScale.x);
 	}
 	
 	public UnitDefinition? GetUnitDefinitionById(ushort id)

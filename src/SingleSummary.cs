@@ -73,8 +73,7 @@ public class SingleSummary: MonoBehaviour, IView
 		
 		
 		// EveryPlay Sharing
-		var shareTransform = transform.Find("Footer/ShareButton");
-		GameObject shareButton = shareTransform.gameObject;
+		GameObject shareButton = transform.Find("Footer/ShareButton").gameObject;
 		
 		// Sharing is offered only while a recording is in progress on a device that supports it.
 		NGUITools.SetActive(shareButton.gameObject, Everyplay.IsRecordingSupported() && Everyplay.IsRecording());
