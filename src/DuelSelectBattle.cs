@@ -203,14 +203,14 @@ public class DuelSelectBattle : MonoBehaviour, IView
 	
 	private void UpdateUI(LocalPlayerSetup player)
 	{
-		// apposite is true when the other player's side is "US". It selects the GE variants of the
-		// localisation keys and sprite names; otherwise the US variants are used.
-		bool apposite = false;
+		// opponentIsUS is true when the other player's side is "US". It selects the GE variants of
+		// the localisation keys and sprite names; otherwise the US variants are used.
+		bool opponentIsUS = false;
 		bool purchased = isPurchased(matchSetup.Map);
 		
 		foreach (LocalPlayerSetup opponentSetup in matchSetup.localPlayers) {
 			if (opponentSetup.uniqueId != player.uniqueId) {
-				apposite = opponentSetup.nation.nation == "US";
+				opponentIsUS = opponentSetup.nation.nation == "US";
 				break;
 			}
 		}
@@ -236,15 +236,15 @@ public class DuelSelectBattle : MonoBehaviour, IView
 		if (enabled) {
 			// Keys are the map id plus a suffix. For example, map "m1" against a US opponent gives
 			// "m1opponentnameGE".
-			nameLabel.text = Localization.Localize(matchSetup.Map.map + (apposite ? "opponentnameGE" : "opponentnameUS"));
+			nameLabel.text = Localization.Localize(matchSetup.Map.map + (opponentIsUS ? "opponentnameGE" : "opponentnameUS"));
 			if (purchased) {
-				speechLabel.text = Localization.Localize(matchSetup.Map.map + (apposite ? "speechbubbleGE" : "speechbubbleUS"));
+				speechLabel.text = Localization.Localize(matchSetup.Map.map + (opponentIsUS ? "speechbubbleGE" : "speechbubbleUS"));
 			}
 			else {
 				// Locked maps show a store prompt instead of the character's speech.
 				speechLabel.text = Localization.Localize("selectbattle7");
 			}
-			characterSprite.spriteName = matchSetup.Map.map + (apposite ? "_ge" : "_us");
+			characterSprite.spriteName = matchSetup.Map.map + (opponentIsUS ? "_ge" : "_us");
 			characterSprite.MakePixelPerfect();
 			dayLabel.text = matchSetup.Map.day.ToString();
 			monthLabel.text = matchSetup.Map.month.ToString();
