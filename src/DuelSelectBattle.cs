@@ -162,8 +162,8 @@ public class DuelSelectBattle : MonoBehaviour, IView
 		Animation doorShutAnimation = transform.Find(player.uniqueId + "/Doors").animation;
 		AnimationState doorShutAnimationState = doorShutAnimation["DuelSelectBattleDoors"];
 
-		UICheckbox opponentSelectionCheckBox = transform.Find(player.uniqueId + "/Over/Checkbox").GetComponent<UICheckbox>();				
-		opponentSelectionCheckBox.onStateChange += delegate(bool state) {
+		UICheckbox deployCheckBox = transform.Find(player.uniqueId + "/Over/Checkbox").GetComponent<UICheckbox>();				
+		deployCheckBox.onStateChange += delegate(bool state) {
 			if (state) {
 				doorShutAnimationState.speed = 1;
 				// If the clip is already running it reverses from its current time; otherwise it
