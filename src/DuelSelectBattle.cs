@@ -26,11 +26,11 @@ public class DuelSelectBattle : MonoBehaviour, IView
 	/// </summary>
 	private byte okPressed = 0;
 	
-	private TweenPosition characterTween;
-	private TweenAlpha characterAlpha;
+	private TweenPosition player1CharacterTween;
+	private TweenAlpha player1CharacterAlpha;
 	
-	private TweenPosition characterTweenTwo;
-	private TweenAlpha characterAlphaTwo;
+	private TweenPosition player2CharacterTween;
+	private TweenAlpha player2CharacterAlpha;
 	
 	private BattleSelection battleSelection;
 	
@@ -50,10 +50,10 @@ public class DuelSelectBattle : MonoBehaviour, IView
 			SetupUI(player);
 		}
 		
-		characterTween = transform.Find("Player1/Under/Character").GetComponent<TweenPosition>();
-		characterAlpha = transform.Find("Player1/Under/Character").GetComponent<TweenAlpha>();
- 		characterTweenTwo = transform.Find("Player2/Under/Character").GetComponent<TweenPosition>();
-		characterAlphaTwo = transform.Find("Player2/Under/Character").GetComponent<TweenAlpha>();
+		player1CharacterTween = transform.Find("Player1/Under/Character").GetComponent<TweenPosition>();
+		player1CharacterAlpha = transform.Find("Player1/Under/Character").GetComponent<TweenAlpha>();
+ 		player2CharacterTween = transform.Find("Player2/Under/Character").GetComponent<TweenPosition>();
+		player2CharacterAlpha = transform.Find("Player2/Under/Character").GetComponent<TweenAlpha>();
 		
 		// The map preview scene loads additively, so it sits beside this menu. OnDestroy removes
 		// its root object.
@@ -64,10 +64,10 @@ public class DuelSelectBattle : MonoBehaviour, IView
 	{
 		mapDefinitionJson = null;
 		selectionPrefab = null;
-		characterTween = null;
-		characterAlpha = null;
-		characterTweenTwo = null;
-		characterAlphaTwo = null;
+		player1CharacterTween = null;
+		player1CharacterAlpha = null;
+		player2CharacterTween = null;
+		player2CharacterAlpha = null;
 		battleSelection = null;
 
 		mapDefinitions = null;
@@ -267,17 +267,17 @@ public class DuelSelectBattle : MonoBehaviour, IView
 		matchSetup.Map = mapDefinition;
 
 		// Character tweens restart from the beginning on every map change.
-		characterAlpha.Reset();
-		characterAlpha.Play(  true );
+		player1CharacterAlpha.Reset();
+		player1CharacterAlpha.Play(  true );
 		
-		characterTween.Reset();
-		characterTween.Play(  true );
+		player1CharacterTween.Reset();
+		player1CharacterTween.Play(  true );
 		
-		characterAlphaTwo.Reset();
-		characterAlphaTwo.Play(  true );
+		player2CharacterAlpha.Reset();
+		player2CharacterAlpha.Play(  true );
 		
-		characterTweenTwo.Reset();
-		characterTweenTwo.Play(  true );
+		player2CharacterTween.Reset();
+		player2CharacterTween.Play(  true );
  			
 		foreach (LocalPlayerSetup player in matchSetup.localPlayers) {
 			UpdateUI(player);
