@@ -16,8 +16,8 @@ public class DuelSelectSides : MonoBehaviour, IView
 	
 	private NationDefinition[] nationDefinitions;
 	
-	private UISprite buttonBGOne;
-	private UISprite buttonBGTwo;
+	private UISprite player1ButtonBG;
+	private UISprite player2ButtonBG;
 	
 	/// <summary>
 	/// These are set when a player picks a side and are never cleared on this screen.
@@ -54,8 +54,8 @@ public class DuelSelectSides : MonoBehaviour, IView
 		nationDefinitionJson = null;
 		nationPosterPrefab = null;
 		nationDefinitions = null;
-		buttonBGOne = null;
-		buttonBGTwo = null;
+		player1ButtonBG = null;
+		player2ButtonBG = null;
 	}
 	
 	private void SetupUI(LocalPlayerSetup player)
@@ -77,10 +77,10 @@ public class DuelSelectSides : MonoBehaviour, IView
 					// Only the ids "Player1" and "Player2" update the ready flags. Any player
 					// still gets the nation assigned.
 					if (player.uniqueId == "Player1") {
-						buttonBGOne.color = Color.white;
+						player1ButtonBG.color = Color.white;
 						selectionDone = true;
 					} else if (player.uniqueId == "Player2") {
-						buttonBGTwo.color = Color.white;
+						player2ButtonBG.color = Color.white;
 						selectionDoneTwo = true;
 					}
 					player.nation = nation;
@@ -97,10 +97,10 @@ public class DuelSelectSides : MonoBehaviour, IView
 		doneCheckBox.onStateChange += OnDoneButtonStateChange;
 		// Both backgrounds are looked up on every call, so setting up either player greys both
 		// buttons until a side is picked.
-		buttonBGOne = transform.Find("Player1/Checkbox/Background").GetComponent<UISprite>();
-		buttonBGOne.color = Color.gray;
-		buttonBGTwo = transform.Find("Player2/Checkbox/Background").GetComponent<UISprite>();
-		buttonBGTwo.color = Color.gray;
+		player1ButtonBG = transform.Find("Player1/Checkbox/Background").GetComponent<UISprite>();
+		player1ButtonBG.color = Color.gray;
+		player2ButtonBG = transform.Find("Player2/Checkbox/Background").GetComponent<UISprite>();
+		player2ButtonBG.color = Color.gray;
 
 		UIEventListener.Get(transform.Find(player.uniqueId + "/MenuButton").gameObject).onClick += MenuButtonClick;
 	}
