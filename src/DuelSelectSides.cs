@@ -22,8 +22,8 @@ public class DuelSelectSides : MonoBehaviour, IView
 	/// <summary>
 	/// These are set when a player picks a side and are never cleared on this screen.
 	/// </summary>
-	private bool selectionDone = false;
-	private bool selectionDoneTwo = false;
+	private bool player1SelectionDone = false;
+	private bool player2SelectionDone = false;
 	
 	public event Action Done;
 	public event Action Back;
@@ -78,10 +78,10 @@ public class DuelSelectSides : MonoBehaviour, IView
 					// still gets the nation assigned.
 					if (player.uniqueId == "Player1") {
 						player1ButtonBG.color = Color.white;
-						selectionDone = true;
+						player1SelectionDone = true;
 					} else if (player.uniqueId == "Player2") {
 						player2ButtonBG.color = Color.white;
-						selectionDoneTwo = true;
+						player2SelectionDone = true;
 					}
 					player.nation = nation;
 				}
@@ -116,7 +116,7 @@ public class DuelSelectSides : MonoBehaviour, IView
 		// If both players tick ready before both sides are chosen, Done waits until a ready
 		// checkbox is toggled again.
 		if (okPressed == 2) {
-			if (selectionDone && selectionDoneTwo) {
+			if (player1SelectionDone && player2SelectionDone) {
 				AllDone();
 			}
 		}

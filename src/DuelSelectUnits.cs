@@ -17,8 +17,8 @@ public class DuelSelectUnits : MonoBehaviour, IView
 	public GameObject unitDataPrefab;
 	public GameObject selectionPrefab;
 	
-	private bool selectionDone = false;
-	private bool selectionDoneTwo = false;
+	private bool player1SelectionDone = false;
+	private bool player2SelectionDone = false;
 
 	private UnitDefinition[] unitDefinitions;
 	private CommandDefinition[] commandDefinitions;
@@ -176,9 +176,9 @@ public class DuelSelectUnits : MonoBehaviour, IView
 					if (selectionOk(player)) {
 						buttonBG.color = Color.white;
 						if (player.uniqueId == "Player1") {
-							selectionDone = true;
+							player1SelectionDone = true;
 						} else if (player.uniqueId == "Player2") {
-							selectionDoneTwo = true;
+							player2SelectionDone = true;
 						}
 					}
 				} else {
@@ -188,9 +188,9 @@ public class DuelSelectUnits : MonoBehaviour, IView
 					if (!selectionOk(player)) {
 						buttonBG.color = Color.gray;
 						if (player.uniqueId == "Player1") {
-							selectionDone = false;
+							player1SelectionDone = false;
 						} else if (player.uniqueId == "Player2") {
-							selectionDoneTwo = false;
+							player2SelectionDone = false;
 						}
 					}
 				}
@@ -246,9 +246,9 @@ public class DuelSelectUnits : MonoBehaviour, IView
 					if (selectionOk(player)) {
 						buttonBG.color = Color.white;
 						if (player.uniqueId == "Player1") {
-							selectionDone = true;
+							player1SelectionDone = true;
 						} else if (player.uniqueId == "Player2") {
-							selectionDoneTwo = true;
+							player2SelectionDone = true;
 						}
 					}
 				} else {
@@ -256,9 +256,9 @@ public class DuelSelectUnits : MonoBehaviour, IView
 					if (!selectionOk(player)) {
 						buttonBG.color = Color.gray;
 						if (player.uniqueId == "Player1") {
-							selectionDone = false;
+							player1SelectionDone = false;
 						} else if (player.uniqueId == "Player2") {
-							selectionDoneTwo = false;
+							player2SelectionDone = false;
 						}
 					}
 				}
@@ -342,7 +342,7 @@ public class DuelSelectUnits : MonoBehaviour, IView
 			okPressed--;
 		}
 		if (okPressed == 2) {
-			if (selectionDone && selectionDoneTwo) {
+			if (player1SelectionDone && player2SelectionDone) {
 				AllDone();
 			}
 		}
