@@ -35,12 +35,12 @@ public class DuelSummary : MonoBehaviour, IView {
 		// each side sees itself in the first slot.
 		SetupUI(player1, "Player1Container", "Player1");
 		SetupUI(player2, "Player1Container", "Player2");
-		setWinnerText("Player1Container");
+		setPlayer1WinnerText("Player1Container");
 		
 		
 		SetupUI(player2, "Player2Container", "Player1");
 		SetupUI(player1, "Player2Container", "Player2");
-		setWinnerTextTwo("Player2Container"); 
+		setPlayer2WinnerText("Player2Container"); 
        
 		
 		Everyplay.SetMetadata("localScore", player1.summary.battlepoints);
@@ -65,7 +65,7 @@ public class DuelSummary : MonoBehaviour, IView {
 	/// <summary>
 	/// Outcome text for the first container, from player 1's side.
 	/// </summary>
-	private void setWinnerText(string rootName) {
+	private void setPlayer1WinnerText(string rootName) {
 		
 		Transform root = transform.Find(rootName);
 		UILabel playerWinnerLabel =  root.Find ("Outcome Label").GetComponent<UILabel>();
@@ -77,10 +77,10 @@ public class DuelSummary : MonoBehaviour, IView {
 	}
 	
 	/// <summary>
-	/// Mirror of setWinnerText for the second container: the same winner flag picks the opposite
-	/// text.
+	/// Mirror of setPlayer1WinnerText for the second container: the same winner flag picks the
+	/// opposite text.
 	/// </summary>
-	private void setWinnerTextTwo(string rootName) {
+	private void setPlayer2WinnerText(string rootName) {
 		
 		Transform root = transform.Find(rootName);
 		UILabel playerWinnerLabel =  root.Find ("Outcome Label").GetComponent<UILabel>();
