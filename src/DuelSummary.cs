@@ -49,7 +49,7 @@ public class DuelSummary : MonoBehaviour, IView {
 		GameObject shareButton = transform.Find("ShareButton").gameObject;
 		// The share button shows only while Everyplay is recording on a device that supports it;
 		// otherwise there is no replay to share.
-		NGUITools.SetActive(shareButton.gameObject, (Everyplay.IsRecordingSupported() && Everyplay.IsRecording()) ? true : false);
+		NGUITools.SetActive(shareButton.gameObject, Everyplay.IsRecordingSupported() && Everyplay.IsRecording());
 		UIEventListener.Get(shareButton).onClick += EveryPlayButtonClick;
 		
 		Achievements achievementHolder = (Achievements)FindObjectOfType(typeof(Achievements));
@@ -150,9 +150,9 @@ public class DuelSummary : MonoBehaviour, IView {
 		victoryLocations.transform.Reset();
 		UISprite victoryLocationIcon = victoryLocations.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
 		// Only nation ids 0 and 1 get an icon; any other id leaves the prefab's default sprite.
-		if(player.data.nation.id == (ushort)0) {
+		if(player.data.nation.id == 0) {
 			victoryLocationIcon.spriteName = "ge_crossing_enemy_line";
-		} else if(player.data.nation.id == (ushort)1){
+		} else if(player.data.nation.id == 1){
 			victoryLocationIcon.spriteName = "us_crossing_enemy_line";
 		}
 		
@@ -168,9 +168,9 @@ public class DuelSummary : MonoBehaviour, IView {
 		GameObject enemyLinesCrossed = NGUITools.AddChild(grid.gameObject, listItemPrefab);
 		enemyLinesCrossed.transform.Reset();
 		UISprite enemyLineIcon = enemyLinesCrossed.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
-		if(player.data.nation.id == (ushort)0) {
+		if(player.data.nation.id == 0) {
 			enemyLineIcon.spriteName = "ge_crossing_enemy_line";
-		} else if(player.data.nation.id == (ushort)1){
+		} else if(player.data.nation.id == 1){
 			enemyLineIcon.spriteName = "us_crossing_enemy_line";
 		}
 		
