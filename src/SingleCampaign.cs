@@ -193,7 +193,7 @@ public class SingleCampaign : MonoBehaviour {
             case State.Side:
                 startedState.Done += delegate {
                     // The chosen side is saved so later visits skip straight to battle selection.
-                    PlayerPrefs.SetInt("CampaignSide", (int)matchSetup.localPlayers[0].nation.id);
+                    PlayerPrefs.SetInt("CampaignSide", matchSetup.localPlayers[0].nation.id);
                     PlayerPrefs.Save();
                     // The side view is expected to have set the player's nation before Done fires.
                     matchSetup.localBots[0].nation = GetOppositeNationDefinitionById(matchSetup.localPlayers[0].nation.id).Value;
