@@ -35,11 +35,11 @@ public class SingleSelectSides : MonoBehaviour, IView {
 			SetupUI(player);
 		}
 		
-		var overwriteSelector = transform.Find("Difficulty");
-		var easyButton = overwriteSelector.transform.Find("easybutton").GetComponent<UICheckbox>();
-		easyButton.radioButtonRoot = overwriteSelector;
-		var hardButton = overwriteSelector.transform.Find("hardbutton").GetComponent<UICheckbox>();
-		hardButton.radioButtonRoot = overwriteSelector;
+		var difficultySelector = transform.Find("Difficulty");
+		var easyButton = difficultySelector.transform.Find("easybutton").GetComponent<UICheckbox>();
+		easyButton.radioButtonRoot = difficultySelector;
+		var hardButton = difficultySelector.transform.Find("hardbutton").GetComponent<UICheckbox>();
+		hardButton.radioButtonRoot = difficultySelector;
 		// Campaign and single play keep separate hard flags; the key exists only while hard is
 		// chosen.
 		string difficultyKey = matchSetup.gameMode == GameMode.Single ? "hardSingle" : "hardCampaign";
