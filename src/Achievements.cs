@@ -524,7 +524,7 @@ public class Achievements : MonoBehaviour
 				GPGAchievementMetadata GPGAchievement;
 				if(GetAchievementByIdentifier("achievement48", out GPGAchievement))
 				{
-					percentage += (float)GPGAchievement.progress;
+					percentage += GPGAchievement.progress;
 				}
 				ReportAchievement("achievement48", percentage);
 			}
@@ -535,7 +535,7 @@ public class Achievements : MonoBehaviour
 				GPGAchievementMetadata GPGAchievement;
 				if(GetAchievementByIdentifier("achievement49", out GPGAchievement))
 				{
-					percentage += (float)GPGAchievement.progress;
+					percentage += GPGAchievement.progress;
 				}
 				ReportAchievement("achievement49", percentage);
 			}
@@ -555,7 +555,7 @@ public class Achievements : MonoBehaviour
 						uint airstrikes;
 						// Command ids 2 and 6 are looked up directly in the player's summary; if
 						// the key is absent, the achievement is not reported.
-						if(player.summary.commandsDeployed.TryGetValue((ushort)2, out airstrikes))
+						if(player.summary.commandsDeployed.TryGetValue(2, out airstrikes))
 						{
 							if(airstrikes >= 5)
 							{
@@ -566,7 +566,7 @@ public class Achievements : MonoBehaviour
 					if(IsAchievementAvailable("achievement64"))
 					{
 						uint recons;
-						if(player.summary.commandsDeployed.TryGetValue((ushort)6, out recons))
+						if(player.summary.commandsDeployed.TryGetValue(6, out recons))
 						{
 							if(recons >= 5)
 							{
