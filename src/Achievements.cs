@@ -565,10 +565,10 @@ public class Achievements : MonoBehaviour
 					}
 					if(IsAchievementAvailable("achievement64"))
 					{
-						uint recons;
-						if(player.summary.commandsDeployed.TryGetValue(6, out recons))
+						uint rapidFires;
+						if(player.summary.commandsDeployed.TryGetValue(6, out rapidFires))
 						{
-							if(recons >= 5)
+							if(rapidFires >= 5)
 							{
 								ReportAchievement("achievement64", 100f);
 							}
