@@ -323,9 +323,9 @@ public class OthersStatistics : MonoBehaviour, IView {
     uint battles = statistics.battles;
     uint victories = statistics.wins;
     uint defeats = statistics.losses;
-    uint infantryReinforcementPointAmount = 0;
-    uint tanksReinforcementPointAmount = 0;
-    uint tankDestroyerReinforcementPointAmount = 0;
+    uint infantryBattlePoints = 0;
+    uint tanksBattlePoints = 0;
+    uint tankDestroyerBattlePoints = 0;
     uint commandsIssued = 0;
     // Battle points won per kind of enemy unit destroyed: count times the unit's battle points,
     // e.g. 3 kills of a unit worth 20 add 60.
@@ -337,11 +337,11 @@ public class OthersStatistics : MonoBehaviour, IView {
       }
 
       if (unitDefinition.Value.type == "Infantry" || unitDefinition.Value.type == "Stationary") {
-        infantryReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+        infantryBattlePoints += pair.Value * unitDefinition.Value.battlepoints;
       } else if (unitDefinition.Value.typename.IndexOf("destroyer", StringComparison.OrdinalIgnoreCase) < 0) {
-        tanksReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+        tanksBattlePoints += pair.Value * unitDefinition.Value.battlepoints;
       } else {
-        tankDestroyerReinforcementPointAmount += pair.Value * unitDefinition.Value.battlepoints;
+        tankDestroyerBattlePoints += pair.Value * unitDefinition.Value.battlepoints;
       }
     }
 
@@ -353,9 +353,9 @@ public class OthersStatistics : MonoBehaviour, IView {
     victoriesLabel.text = victories.ToString();
     defeatsLabel.text = defeats.ToString();
     playtimeLabel.text = formatTime(statistics.timeplayed);
-    infantryLabel.text = infantryReinforcementPointAmount.ToString();
-    tanksLabel.text = tanksReinforcementPointAmount.ToString();
-    destroyerLabel.text = tankDestroyerReinforcementPointAmount.ToString();
+    infantryLabel.text = infantryBattlePoints.ToString();
+    tanksLabel.text = tanksBattlePoints.ToString();
+    destroyerLabel.text = tankDestroyerBattlePoints.ToString();
     commandsLabel.text = commandsIssued.ToString();
   }
 
