@@ -418,10 +418,10 @@ public class OthersArchive : MonoBehaviour, IView
 		public CommandDefinition? GetCommandDefinitionById(UInt16 id)
 		{
 				for (int i = 0; i < commandDefinitions.Length; i++) {
-						CommandDefinition ud = commandDefinitions [i];
+						CommandDefinition cd = commandDefinitions [i];
 				
-						if (ud.id == id) {
-								return ud;
+						if (cd.id == id) {
+								return cd;
 						}
 				}
 		
