@@ -1,7 +1,7 @@
 /// <summary>
 /// Raised when a command strikes a target unit on behalf of a player.
 /// </summary>
-public delegate void CommandAttackDelegate(CommandDefinition artillery, PlayerData player, BaseUnit target);
+public delegate void CommandAttackDelegate(CommandDefinition command, PlayerData player, BaseUnit target);
 
 /// <summary>
 /// The selector supplies the chosen position or unit for the deployment.
