@@ -30,8 +30,8 @@ public class PlayerStatistics
 	
 	public void save()
 	{
-        // The file name is the fixed prefix joined to the nation value, for example
-        // "PlayerStatistics" plus the value 2 gives "PlayerStatistics2".
+        // The file name is the fixed prefix joined to the nation name, for example
+        // "PlayerStatistics" plus "US" gives "PlayerStatisticsUS".
         string filePath = Application.persistentDataPath + "/" + FILE_NAME + nation.nation;
 		FileStream fileStream = File.Create(filePath);
 		BinaryWriter binaryWriter = new BinaryWriter(fileStream);
