@@ -266,7 +266,7 @@ public class OthersStatistics : MonoBehaviour, IView {
   }
 
   /// <summary>
-  /// Takes seconds and rounds to whole minutes: 5430 s gives 91 min, shown as "01h 31min". Hours
+  /// Takes seconds and rounds to whole minutes: 5460 s gives 91 min, shown as "01h 31min". Hours
   /// are not wrapped, so values above 99 simply show more digits.
   /// </summary>
   string formatTime(double time) {
