@@ -737,22 +737,22 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 			Vector2 vlMapPos = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South
 				? new Vector2(vlPos.x, vlPos.z)
 				: new Vector2(vlPos.z, vlPos.x);
-			FuzzyLib.FuzzyVariable vlFLV1 = threateningFuzzyModule.CreateFLV("VP" + victoryLocation.id + "inline");
-			FuzzyLib.FuzzyTerm closeToVP = vlFLV1.AddFuzzySet("close",
-			                                                  FuzzyLib.FuzzySet.CreateTriangularSet(vlMapPos.x - vlCollider.radius,
-				                                                  vlMapPos.x,
-				                                                  vlMapPos.x + vlCollider.radius));
-			FuzzyLib.FuzzyVariable vlFLV2 = threateningFuzzyModule.CreateFLV("VP" + victoryLocation.id + "distance");
+			FuzzyLib.FuzzyVariable vlInlineFLV = threateningFuzzyModule.CreateFLV("VP" + victoryLocation.id + "inline");
+			FuzzyLib.FuzzyTerm closeToVPInline = vlInlineFLV.AddFuzzySet("close",
+			                                                             FuzzyLib.FuzzySet.CreateTriangularSet(vlMapPos.x - vlCollider.radius,
+				                                                             vlMapPos.x,
+				                                                             vlMapPos.x + vlCollider.radius));
+			FuzzyLib.FuzzyVariable vlDistanceFLV = threateningFuzzyModule.CreateFLV("VP" + victoryLocation.id + "distance");
 			// South attackers are threatened from below a point's y, everyone else from above. The
 			// shoulder spans 100 to 300 units beyond the collider radius.
 			if (playerData.direction == AttackDirection.South) {
-				FuzzyLib.FuzzyTerm closeToVP2 = vlFLV2.AddFuzzySet("close",
-				                                                   FuzzyLib.FuzzySet.CreateRightShoulderSet(vlMapPos.y - vlCollider.radius - 300, vlMapPos.y - vlCollider.radius - 100, vlMapPos.y));
-				vlFLVs[index++] = new FuzzyLib.FuzzyOperatorAND(closeToVP, closeToVP2);
+				FuzzyLib.FuzzyTerm closeToVPDistance = vlDistanceFLV.AddFuzzySet("close",
+				                                                                 FuzzyLib.FuzzySet.CreateRightShoulderSet(vlMapPos.y - vlCollider.radius - 300, vlMapPos.y - vlCollider.radius - 100, vlMapPos.y));
+				vlFLVs[index++] = new FuzzyLib.FuzzyOperatorAND(closeToVPInline, closeToVPDistance);
 			} else {
-				FuzzyLib.FuzzyTerm closeToVP2 = vlFLV2.AddFuzzySet("close",
-				                                                   FuzzyLib.FuzzySet.CreateLeftShoulderSet(vlMapPos.y, vlMapPos.y + vlCollider.radius + 100, vlMapPos.y + vlCollider.radius + 300));
-				vlFLVs[index++] = new FuzzyLib.FuzzyOperatorAND(closeToVP, closeToVP2);
+				FuzzyLib.FuzzyTerm closeToVPDistance = vlDistanceFLV.AddFuzzySet("close",
+				                                                                 FuzzyLib.FuzzySet.CreateLeftShoulderSet(vlMapPos.y, vlMapPos.y + vlCollider.radius + 100, vlMapPos.y + vlCollider.radius + 300));
+				vlFLVs[index++] = new FuzzyLib.FuzzyOperatorAND(closeToVPInline, closeToVPDistance);
 			}
 		}
 		threateningFuzzyModule.AddRule(new FuzzyLib.FuzzyOperatorOR(vlFLVs), highRank);
