@@ -68,7 +68,7 @@ public class CircularBuffer<T> : ICollection<T>
     /// True if the value is in the buffer.
     public bool Contains(T item)
     {
-        return (System.Array.IndexOf(this.buffer, item) == -1 ? false : true);
+        return System.Array.IndexOf(this.buffer, item) != -1;
     }
      
     ///

@@ -122,7 +122,7 @@ public class MusicController : MonoBehaviour
   /// </summary>
   public static bool muted {
     get {
-      return PlayerPrefs.GetInt ("MusicControllerMuted", 0) != 0 ? true : false;
+      return PlayerPrefs.GetInt ("MusicControllerMuted", 0) != 0;
     }
 
     set {
