@@ -247,7 +247,7 @@ public abstract class BaseUnit : MonoBehaviour
 
     protected virtual void Update ()
     {
-        #region Update animations
+        #region Update modifiers
 
         if (paused) return;
 
