@@ -104,7 +104,7 @@ public class DuelSummary : MonoBehaviour, IView {
 		UILabel battlepointsLabel = root.Find(playerName + "/BattlepointsLabel").GetComponent<UILabel>();
 		battlepointsLabel.text = player.summary.battlepoints.ToString();
 		
-		// Sumnmary
+		// Summary
 		Transform grid = root.Find("ListScrollPanel/" + playerName + " SummaryGrid");
 		
 		
