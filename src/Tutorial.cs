@@ -114,7 +114,7 @@ public class Tutorial : MonoBehaviour {
             } else if(cmd.Header == PacketType.CmdCommand) {
                 CmdCommand cmdCommand = (CmdCommand)cmd;
                 if(_state == State.Step2) {
-                    if(cmdCommand.type == 0) {
+                    if(cmdCommand.type == (ushort) Command.Charge) {
                         state = State.Step3;
                     }
                 }
