@@ -729,7 +729,7 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 		// One AND term per victory location, joining "in line across" with "close along". The OR
 		// of all of them then gives a single high-rank rule. The array length must equal the
 		// victory location count.
-		FuzzyLib.FuzzyTerm[] vlFLVs = new FuzzyLib.FuzzyTerm[victoryLocations.Length];
+		FuzzyLib.FuzzyTerm[] vlTerms = new FuzzyLib.FuzzyTerm[victoryLocations.Length];
 		int index = 0;
 		foreach (VictoryLocation victoryLocation in victoryLocations) {
 			SphereCollider vlCollider = (SphereCollider) victoryLocation.collider;
@@ -748,14 +748,14 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 			if (playerData.direction == AttackDirection.South) {
 				FuzzyLib.FuzzyTerm closeToVPDistance = vlDistanceFLV.AddFuzzySet("close",
 				                                                                 FuzzyLib.FuzzySet.CreateRightShoulderSet(vlMapPos.y - vlCollider.radius - 300, vlMapPos.y - vlCollider.radius - 100, vlMapPos.y));
-				vlFLVs[index++] = new FuzzyLib.FuzzyOperatorAND(closeToVPInline, closeToVPDistance);
+				vlTerms[index++] = new FuzzyLib.FuzzyOperatorAND(closeToVPInline, closeToVPDistance);
 			} else {
 				FuzzyLib.FuzzyTerm closeToVPDistance = vlDistanceFLV.AddFuzzySet("close",
 				                                                                 FuzzyLib.FuzzySet.CreateLeftShoulderSet(vlMapPos.y, vlMapPos.y + vlCollider.radius + 100, vlMapPos.y + vlCollider.radius + 300));
-				vlFLVs[index++] = new FuzzyLib.FuzzyOperatorAND(closeToVPInline, closeToVPDistance);
+				vlTerms[index++] = new FuzzyLib.FuzzyOperatorAND(closeToVPInline, closeToVPDistance);
 			}
 		}
-		threateningFuzzyModule.AddRule(new FuzzyLib.FuzzyOperatorOR(vlFLVs), highRank);
+		threateningFuzzyModule.AddRule(new FuzzyLib.FuzzyOperatorOR(vlTerms), highRank);
 		threateningFuzzyModule.AddRule(lowHealth, lowRank);
 		threateningFuzzyModule.AddRule(mediumHealth, lowRank);
 		threateningFuzzyModule.AddRule(highHealth, mediumRank);
@@ -899,20 +899,20 @@ public class ComputerPlayerAI : MonoBehaviour, IGameCommander {
 		// to 1.5 only.
 		FuzzyLib.FuzzyTerm medium = moveFLV.AddFuzzySet("medium", FuzzyLib.FuzzySet.CreateTriangularSet(1f, 1.5f, 1.5f));
 		FuzzyLib.FuzzyTerm fast = moveFLV.AddFuzzySet("high", FuzzyLib.FuzzySet.CreateRightShoulderSet(1f, 1.5f, 2f));
-		FuzzyLib.FuzzyTerm[] vlFLVs = new FuzzyLib.FuzzyTerm[victoryLocations.Length];
+		FuzzyLib.FuzzyTerm[] vlTerms = new FuzzyLib.FuzzyTerm[victoryLocations.Length];
 		int index = 0;
 		foreach (VictoryLocation victoryLocation in victoryLocations) {
 			SphereCollider vlCollider = (SphereCollider) victoryLocation.collider;
 			Vector3 vlPos = victoryLocation.transform.position;
 			float x = matchData.mapDirection == MapDirection.North || matchData.mapDirection == MapDirection.South ? vlPos.x : vlPos.z;
 			FuzzyLib.FuzzyVariable vlFLV = rankChargeFuzzyModule.CreateFLV("VP" + victoryLocation.id + "inline");
-			vlFLVs[index++] = vlFLV.AddFuzzySet("close", FuzzyLib.FuzzySet.CreateTriangularSet(x - vlCollider.radius, x, x + vlCollider.radius));
+			vlTerms[index++] = vlFLV.AddFuzzySet("close", FuzzyLib.FuzzySet.CreateTriangularSet(x - vlCollider.radius, x, x + vlCollider.radius));
 		}
 		FuzzyLib.FuzzyVariable rankFLV = rankChargeFuzzyModule.CreateFLV("Rank");
 		FuzzyLib.FuzzyTerm lowRank = rankFLV.AddFuzzySet("low", FuzzyLib.FuzzySet.CreateLeftShoulderSet(0, 0, 50));
 		FuzzyLib.FuzzyTerm mediumRank = rankFLV.AddFuzzySet("medium", FuzzyLib.FuzzySet.CreateTriangularSet(0, 50, 100));
 		FuzzyLib.FuzzyTerm highRank = rankFLV.AddFuzzySet("high", FuzzyLib.FuzzySet.CreateRightShoulderSet(50, 100, 100));
-		rankChargeFuzzyModule.AddRule(new FuzzyLib.FuzzyOperatorOR(vlFLVs), highRank);
+		rankChargeFuzzyModule.AddRule(new FuzzyLib.FuzzyOperatorOR(vlTerms), highRank);
 		rankChargeFuzzyModule.AddRule(slow, highRank);
 		rankChargeFuzzyModule.AddRule(medium, mediumRank);
 		rankChargeFuzzyModule.AddRule(fast, lowRank);
