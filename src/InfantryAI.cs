@@ -110,13 +110,13 @@ public sealed class InfantryAI : MonoBehaviour, IAI
 		else if( this.State == InfantryUnit.InfantryState.Seeking )
 		{
 			// Collider layer mask excludes the layer of this unit's own player
-			int uLayer = this.gameController.unitLayersMask ^ ( 1 << playerData.layer );
+			int unitMask = this.gameController.unitLayersMask ^ ( 1 << playerData.layer );
 
 			// Range maximum is either hard/soft and it is the bigger one of the two so as to catch units only within the greater value
 			float rangeMax = Mathf.Max( unitDefinition.rangehardmax, unitDefinition.rangesoftmax );
 
 			// Find all overlaps within the radius of the current position times 10
-			Collider[] colliders = Physics.OverlapSphere( this.transform.position, rangeMax * 10, uLayer );
+			Collider[] colliders = Physics.OverlapSphere( this.transform.position, rangeMax * 10, unitMask );
 
 			// Candidate distances start at each maximum range, so only units within range can
 			// replace them and the nearest one wins.
