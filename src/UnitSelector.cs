@@ -92,7 +92,7 @@ public class UnitSelector : MonoBehaviour, ISelector
         // True for a unit with its own modifier on scope.playerLayer, or with an enemy modifier on
         // another layer. Such units are rejected unless ignoreModifiers is set.
         bool modifiedByPlayer = livingObject.hasOwnModifier && livingObject.playerData.layer == scope.playerLayer ||
-                               livingObject.hasEnemyModifier && livingObject.playerData.layer != scope.playerLayer;
+                                livingObject.hasEnemyModifier && livingObject.playerData.layer != scope.playerLayer;
 
         // Target was not alive or we aren't intersted in this kind of unit.
         if (!livingObject.alive || (!scope.ignoreModifiers && modifiedByPlayer) || (scope.noStationary && livingObject is StationaryUnit)) {
