@@ -9,7 +9,7 @@ public class OBBDownloader : MonoBehaviour
 
 	void Start()
 	{
-		// Scenes other than Android go straight to Init via Update, with no expansion file.
+		// Platforms other than Android go straight to Init via Update, with no expansion file.
 		if (Application.platform != RuntimePlatform.Android || !GooglePlayDownloader.RunningOnAndroid())
 		{
 			status = DownloaderStatus.NotAndroidPlatform;
