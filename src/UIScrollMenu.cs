@@ -14,14 +14,14 @@ public class UIScrollMenu : MonoBehaviour {
 	/// The unit slot prefab.
 	/// 
 	/// The prefab for a unit slot item.
-	/// This item should contain a UISelectableItem.
+	/// This item should contain a UIMenuSlot, and a UIMenuItemUnit on its "Icon" child.
 	/// 
 	public GameObject unitSlotPrefab;
 	///
 	/// The command slot prefab.
 	/// 
 	/// The prefab for a command slot item.
-	/// This item should contain a UISelectableItem.
+	/// This item should contain a UIMenuSlot, and a UIMenuItemCommand on its "Icon" child.
 	/// 
 	public GameObject commandSlotPrefab;
 	///
