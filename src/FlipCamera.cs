@@ -9,7 +9,7 @@ public class FlipCamera : MonoBehaviour {
 		float ratio = (float) Screen.height / 
 			(float) Screen.width;
 		
-		Rect pixRect = camera.rect;
+		Rect originalRect = camera.rect;
 		
 		// Taller than 3:2 shrinks the viewport height so the drawn area stays 3:2. For example, a
 		// ratio of 2 keeps 0.75 of the height, anchored at the rect's y.
@@ -17,11 +17,11 @@ public class FlipCamera : MonoBehaviour {
 		{
 			// To small
 			float newRatio = 3f/2f / ratio;
-			camera.rect = new Rect (pixRect.x, pixRect.y, 1f * pixRect.width, newRatio * pixRect.height);
+			camera.rect = new Rect (originalRect.x, originalRect.y, 1f * originalRect.width, newRatio * originalRect.height);
 		}
 		else
 		{
-			camera.rect = pixRect;
+			camera.rect = originalRect;
 		}
 		
 		// Set after the viewport, so the projection takes the viewport's aspect.
