@@ -11,8 +11,8 @@ public class BPIndicator : MonoBehaviour
   private UILabel bpLabel;
   private Transform target;
   private Vector3 targetPosition;
-  private Vector3 topLeft;
-  private Vector3 bottomRight;
+  private Vector3 bottomLeft;
+  private Vector3 topRight;
 
   void Awake()
   {
@@ -24,8 +24,8 @@ public class BPIndicator : MonoBehaviour
   {
     mainCamera = Camera.main;
     uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
-    topLeft = uiCamera.ViewportToWorldPoint(Vector3.zero);
-    bottomRight = uiCamera.ViewportToWorldPoint(Vector3.one);
+    bottomLeft = uiCamera.ViewportToWorldPoint(Vector3.zero);
+    topRight = uiCamera.ViewportToWorldPoint(Vector3.one);
   }
   
   void LateUpdate()
@@ -44,11 +44,11 @@ public class BPIndicator : MonoBehaviour
     // Clamping by the label's half size keeps the whole label inside the viewport, not just its
     // centre.
     uiVector.x = Mathf.Clamp(uiVector.x,
-        topLeft.x + bpBounds.extents.x,
-        bottomRight.x - bpBounds.extents.x);
+        bottomLeft.x + bpBounds.extents.x,
+        topRight.x - bpBounds.extents.x);
     uiVector.y = Mathf.Clamp(uiVector.y,
-        topLeft.y + bpBounds.extents.y,
-        bottomRight.y - bpBounds.extents.y);
+        bottomLeft.y + bpBounds.extents.y,
+        topRight.y - bpBounds.extents.y);
     // Keeps the indicator's own depth so it stays on the UI plane.
     uiVector.z = transform.position.z;
 
