@@ -42,7 +42,7 @@ public class OnlineSummary : MonoBehaviour, IView
 		
 		
 		// A tie goes to player 0. If player 0 is remote, the local side wins only with strictly
-		// fewer points, so its score comparison is mirrored.
+		// more points, so its score comparison is mirrored.
 		bool localWins = false;
 		if(matchData.communicationError){
 			localWins = false;
