@@ -298,9 +298,9 @@ public class OnlineSummary : MonoBehaviour, IView
 			typeName.text = commandDefinition.name + "[FFFFFF] deployed [-]";
 		}
 		
-		var listItemPivotPoints = NGUITools.AddChild(listView.gameObject,listItemPrefab);
-		TransformExtension.Reset(listItemPivotPoints.transform);
-		var spriteFlag = listItemPivotPoints.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
+		var listItemVictoryLocations = NGUITools.AddChild(listView.gameObject,listItemPrefab);
+		TransformExtension.Reset(listItemVictoryLocations.transform);
+		var spriteFlag = listItemVictoryLocations.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
 		// Nations other than GE or US keep the prefab's default flag sprite.
 		if(player.data.nation.id == (int)Nation.GE)
 		{
@@ -309,10 +309,10 @@ public class OnlineSummary : MonoBehaviour, IView
 			spriteFlag.spriteName = "us_crossing_enemy_line";
 		}
 		
-		var pivotAmount = listItemPivotPoints.transform.Find("Amount").GetComponent<UILabel>();
-		pivotAmount.text = player.summary.victoryLocations.ToString();
-		var pivotPointType = listItemPivotPoints.transform.Find("TypeName").GetComponent<UILabel>();
-		pivotPointType.text = "Victory locations[FFFFFF] captured [-]";
+		var victoryLocationsAmount = listItemVictoryLocations.transform.Find("Amount").GetComponent<UILabel>();
+		victoryLocationsAmount.text = player.summary.victoryLocations.ToString();
+		var victoryLocationsType = listItemVictoryLocations.transform.Find("TypeName").GetComponent<UILabel>();
+		victoryLocationsType.text = "Victory locations[FFFFFF] captured [-]";
 		
 		var listItemEnemyLinesCrossed = NGUITools.AddChild(listView.gameObject,listItemPrefab);
 		TransformExtension.Reset(listItemEnemyLinesCrossed.transform);
