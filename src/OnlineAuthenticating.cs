@@ -37,7 +37,7 @@ public class OnlineAuthenticating : MonoBehaviour, IView {
 		}
 	}
 	
-	private void playerFailedToAuthenticate(string userId) {
+	private void playerFailedToAuthenticate(string error) {
 		if(Back != null) {
 			Back();
 		}
