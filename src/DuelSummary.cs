@@ -13,7 +13,7 @@ public class DuelSummary : MonoBehaviour, IView {
 	private MatchData matchData;
 	private uint player1BP; 
 	private uint player2BP;
-	private bool winner;
+	private bool player1Wins;
 	
 	public event Action Done;
 	public event Action Back;
@@ -29,7 +29,7 @@ public class DuelSummary : MonoBehaviour, IView {
 		
 		// A tie counts as a win for player 1, so equal battlepoints show the "summary3" outcome in
 		// the first container and "summary4" in the second.
-		winner = (player1BP >= player2BP);
+		player1Wins = (player1BP >= player2BP);
 		
 		// Player1Container shows player 1 in the "Player1" slot; Player2Container swaps the two so
 		// each side sees itself in the first slot.
@@ -69,7 +69,7 @@ public class DuelSummary : MonoBehaviour, IView {
 		
 		Transform root = transform.Find(rootName);
 		UILabel playerWinnerLabel =  root.Find ("Outcome Label").GetComponent<UILabel>();
-		if(winner) {
+		if(player1Wins) {
 			playerWinnerLabel.text = Localization.Localize ("summary3");
 		} else {
 			playerWinnerLabel.text = Localization.Localize ("summary4");
@@ -77,14 +77,14 @@ public class DuelSummary : MonoBehaviour, IView {
 	}
 	
 	/// <summary>
-	/// Mirror of setPlayer1WinnerText for the second container: the same winner flag picks the
-	/// opposite text.
+	/// Mirror of setPlayer1WinnerText for the second container: the same player1Wins flag picks
+	/// the opposite text.
 	/// </summary>
 	private void setPlayer2WinnerText(string rootName) {
 		
 		Transform root = transform.Find(rootName);
 		UILabel playerWinnerLabel =  root.Find ("Outcome Label").GetComponent<UILabel>();
-		if(winner) {
+		if(player1Wins) {
 			playerWinnerLabel.text = Localization.Localize ("summary4");
 		} else {
 			playerWinnerLabel.text = Localization.Localize ("summary3");
