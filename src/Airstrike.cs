@@ -42,7 +42,7 @@ public class Airstrike : MonoBehaviour, IAI, ICommandAttack
 		lifeTimer = commandDefinition.duration + 0.25f;
 		
 		// Nation id 0 gets the German plane model and every other nation the US one.
-		GameObject plane = Instantiate((playerData.nation.id == 0 ? gePlane : usPlane)) as GameObject;
+		GameObject plane = Instantiate((playerData.nation.id == (int)Nation.GE ? gePlane : usPlane)) as GameObject;
 		plane.transform.parent = transform;
 		plane.transform.Reset();
 		plane.transform.rotation = Quaternion.AngleAxis(360 * UnityEngine.Random.value, Vector3.up);

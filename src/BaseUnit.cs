@@ -161,9 +161,9 @@ public abstract class BaseUnit : MonoBehaviour
         unitStatusIndicator.setShortName(unitDefinition.shortname);
 
         /* Set team icon */
-        if (playerData.nation.id == 0) {
+        if (playerData.nation.id == (int)Nation.GE) {
             unitStatusIndicator.setSideIcon("ge_icon");
-        } else if (playerData.nation.id == 1) {
+        } else if (playerData.nation.id == (int)Nation.US) {
             unitStatusIndicator.setSideIcon("us_icon");
         }
 

@@ -150,9 +150,9 @@ public class DuelSummary : MonoBehaviour, IView {
 		victoryLocations.transform.Reset();
 		UISprite victoryLocationIcon = victoryLocations.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
 		// Only nation ids 0 and 1 get an icon; any other id leaves the prefab's default sprite.
-		if(player.data.nation.id == 0) {
+		if(player.data.nation.id == (int)Nation.GE) {
 			victoryLocationIcon.spriteName = "ge_crossing_enemy_line";
-		} else if(player.data.nation.id == 1){
+		} else if(player.data.nation.id == (int)Nation.US){
 			victoryLocationIcon.spriteName = "us_crossing_enemy_line";
 		}
 		
@@ -168,9 +168,9 @@ public class DuelSummary : MonoBehaviour, IView {
 		GameObject enemyLinesCrossed = NGUITools.AddChild(grid.gameObject, listItemPrefab);
 		enemyLinesCrossed.transform.Reset();
 		UISprite enemyLineIcon = enemyLinesCrossed.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
-		if(player.data.nation.id == 0) {
+		if(player.data.nation.id == (int)Nation.GE) {
 			enemyLineIcon.spriteName = "ge_crossing_enemy_line";
-		} else if(player.data.nation.id == 1){
+		} else if(player.data.nation.id == (int)Nation.US){
 			enemyLineIcon.spriteName = "us_crossing_enemy_line";
 		}
 		

@@ -96,9 +96,9 @@ public class SingleBattleSummary : MonoBehaviour, IView
 		locationsItem.transform.Reset();
 		UISprite locationsIcon = locationsItem.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
 		// Only nation ids 0 and 1 get an icon; any other id keeps the prefab's sprite.
-		if (player.data.nation.id == 0) {
+		if (player.data.nation.id == (int)Nation.GE) {
 			locationsIcon.spriteName = "ge_crossing_enemy_line";
-		} else if (player.data.nation.id == 1) {
+		} else if (player.data.nation.id == (int)Nation.US) {
 			locationsIcon.spriteName = "us_crossing_enemy_line";
 		}
 		UILabel locationsAmount = locationsItem.transform.Find("Amount").GetComponent<UILabel>();
@@ -108,9 +108,9 @@ public class SingleBattleSummary : MonoBehaviour, IView
 		GameObject linesItem = NGUITools.AddChild(list.gameObject, this.listItemPrefab);
 		linesItem.transform.Reset();
 		UISprite linesIcon = linesItem.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
-		if (player.data.nation.id == 0) {
+		if (player.data.nation.id == (int)Nation.GE) {
 			linesIcon.spriteName = "ge_crossing_enemy_line";
-		} else if (player.data.nation.id == 1) {
+		} else if (player.data.nation.id == (int)Nation.US) {
 			linesIcon.spriteName = "us_crossing_enemy_line";
 		}
 		UILabel linesAmount = linesItem.transform.Find("Amount").GetComponent<UILabel>();

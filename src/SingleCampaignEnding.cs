@@ -22,9 +22,9 @@ public class SingleCampaignEnding : MonoBehaviour, IView
 	{
 		this.matchData = (MatchData)UnityEngine.Object.FindObjectOfType(typeof(MatchData));
 		Player player = this.matchData.GetPlayerById(0);
-		if (player.data.nation.id == 0) {
+		if (player.data.nation.id == (int)Nation.GE) {
 			NGUITools.AddChild(base.gameObject, this.germanEnding);
-		} else if (player.data.nation.id == 1) {
+		} else if (player.data.nation.id == (int)Nation.US) {
 			NGUITools.AddChild(base.gameObject, this.usEnding);
 		}
 	}

@@ -130,7 +130,7 @@ public class SingleSummary: MonoBehaviour, IView
 	private void showUnlockElements(Player player) {
 		Transform root = transform.Find("UnlockScrollPanel/List");
 		
-		if (player.data.nation.id == 0) 
+		if (player.data.nation.id == (int)Nation.GE) 
 		{
 			// -1 means the map unlocks nothing. The value is cast to ushort only after that check.
 			if(matchData.CurrentMapDefinition.unlockunitge != -1)
@@ -174,7 +174,7 @@ public class SingleSummary: MonoBehaviour, IView
 				commandUnlockIcon.transform.localPosition = new Vector3(0.0f, 0.0f, -0.3f);
 			}
 		}
-		else if (player.data.nation.id == 1) 
+		else if (player.data.nation.id == (int)Nation.US) 
 		{
 			if(matchData.CurrentMapDefinition.unlockunitus != -1)
 			{
@@ -298,10 +298,10 @@ public class SingleSummary: MonoBehaviour, IView
 		summaryItemLocations.transform.Reset();
 		
 		UISprite iconLocations = summaryItemLocations.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
-		if(player.data.nation.id == 0)
+		if(player.data.nation.id == (int)Nation.GE)
 		{
 			iconLocations.spriteName = "ge_crossing_enemy_line";
-		} else if (player.data.nation.id == 1)
+		} else if (player.data.nation.id == (int)Nation.US)
 		{
 			iconLocations.spriteName = "us_crossing_enemy_line";
 		}
@@ -321,10 +321,10 @@ public class SingleSummary: MonoBehaviour, IView
 		summaryItemLines.transform.Reset();
 		
 		UISprite iconLines = summaryItemLines.transform.Find("Icon Holder/Icon").GetComponent<UISprite>();
-		if(player.data.nation.id == 0)
+		if(player.data.nation.id == (int)Nation.GE)
 		{
 			iconLines.spriteName = "ge_crossing_enemy_line";
-		} else if (player.data.nation.id == 1)
+		} else if (player.data.nation.id == (int)Nation.US)
 		{
 			iconLines.spriteName = "us_crossing_enemy_line";
 		}

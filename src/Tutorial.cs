@@ -152,7 +152,7 @@ public class Tutorial : MonoBehaviour {
 		
 		// Player data id 0 with nation id 0 selects the German face and marker; anything else uses
 		// the US ones.
-		if(matchData.GetPlayerDataById(0).nation.id == 0) {
+		if(matchData.GetPlayerDataById(0).nation.id == (int)Nation.GE) {
 			commanderFace.namePrefix = "tutorial_anims_ge/tutorial_anims_germandu";
 			if(_state == State.Step3 || _state == State.Step5) {
 				UISprite marker = currentStatePrefab.transform.Find("marker").GetComponent<UISprite>();
