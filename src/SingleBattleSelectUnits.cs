@@ -274,7 +274,7 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 				{
 					// The bot copies the player's unit by type name; GetUnitDefinitionByTypeName
 					// picks the version of the bot's nation.
-					UnitDefinition value = GetUnitDefinitionById(local.units[j].id).Value;
+					UnitDefinition playerUnit = GetUnitDefinitionById(local.units[j].id).Value;
 					if (bot.units.Count < local.units.Count)
 					{
 						// The outer loop item is only a starting value; every branch below
@@ -287,55 +287,55 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 							int chancetoAddBetterUnit = UnityEngine.Random.Range(1, 100);
 							if (chancetoAddBetterUnit > 30 && InAppPurchase.IsPurchased())
 							{
-								if (value.typename == "Tank")
+								if (playerUnit.typename == "Tank")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flame tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Medium tank")
+								else if (playerUnit.typename == "Medium tank")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Tank destroyer")
+								else if (playerUnit.typename == "Tank destroyer")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank destroyer", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Antitank")
+								else if (playerUnit.typename == "Antitank")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flamethrower", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}				
-								else if (value.typename == "Machinegun")
+								else if (playerUnit.typename == "Machinegun")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("SP gun", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Heavy tank")
+								else if (playerUnit.typename == "Heavy tank")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Anti-tank Gun", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "SP gun")
+								else if (playerUnit.typename == "SP gun")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank destroyer", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Light tank")
+								else if (playerUnit.typename == "Light tank")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename, bot).Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName(playerUnit.typename, bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 							}
 							else
 							{
-								unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename, bot).Value;
+								unitDefinitionToAdd = GetUnitDefinitionByTypeName(playerUnit.typename, bot).Value;
 								bot.units.Add(unitDefinitionToAdd);
 							}
 						}
@@ -344,66 +344,66 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 							int chancetoAddBetterUnit = UnityEngine.Random.Range(1, 100);
 							if (chancetoAddBetterUnit > 30 && InAppPurchase.IsPurchased())
 							{
-								if (value.typename == "Flamethrower")
+								if (playerUnit.typename == "Flamethrower")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Infantry", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Antitank")
+								else if (playerUnit.typename == "Antitank")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Heavy tank")
+								else if (playerUnit.typename == "Heavy tank")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Flame tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Heavy tank destroyer")
+								else if (playerUnit.typename == "Heavy tank destroyer")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Tank destroyer", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Super tank destroyer")
+								else if (playerUnit.typename == "Super tank destroyer")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank destroyer", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Super heavy tank")
+								else if (playerUnit.typename == "Super heavy tank")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Heavy tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Anti-tank Gun")
+								else if (playerUnit.typename == "Anti-tank Gun")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Armored car", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Machinegun")
+								else if (playerUnit.typename == "Machinegun")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Antitank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "SP gun")
+								else if (playerUnit.typename == "SP gun")
 								{
 
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Machinegun", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
-								else if (value.typename == "Anti-tank Gun")
+								else if (playerUnit.typename == "Anti-tank Gun")
 								{
 									unitDefinitionToAdd = GetUnitDefinitionByTypeName("Light tank", bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 								else
 								{
-									unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename, bot).Value;
+									unitDefinitionToAdd = GetUnitDefinitionByTypeName(playerUnit.typename, bot).Value;
 									bot.units.Add(unitDefinitionToAdd);
 								}
 							}
 							else
 							{
-								unitDefinitionToAdd = GetUnitDefinitionByTypeName(value.typename, bot).Value;
+								unitDefinitionToAdd = GetUnitDefinitionByTypeName(playerUnit.typename, bot).Value;
 								bot.units.Add(unitDefinitionToAdd);
 							}
 						}
@@ -417,7 +417,7 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 				{
 					// Commands are matched by id, not by nation, so the swap table uses ids
 					// directly.
-					CommandDefinition value = GetCommandDefinitionById(local.commands[j].id).Value;
+					CommandDefinition playerCommand = GetCommandDefinitionById(local.commands[j].id).Value;
 					if (bot.commands.Count < local.commands.Count)
 					{
 						CommandDefinition commandDefinitionToAdd = commandDefinition;
@@ -427,40 +427,40 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 							int chancetoAddBetterCommand = UnityEngine.Random.Range(1, 100);
 							if (chancetoAddBetterCommand > 30 && InAppPurchase.IsPurchased())
 							{
-								if (value.id == 0)
+								if (playerCommand.id == 0)
 								{
 									commandDefinitionToAdd = GetCommandDefinitionById(4).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
-								else if (value.id == 1)
+								else if (playerCommand.id == 1)
 								{
 									commandDefinitionToAdd = GetCommandDefinitionById(6).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
-								else if (value.id == 6)
+								else if (playerCommand.id == 6)
 								{
 									commandDefinitionToAdd = GetCommandDefinitionById(10).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}	
-								else if (value.id == 8)
+								else if (playerCommand.id == 8)
 								{
 									commandDefinitionToAdd = GetCommandDefinitionById(5).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
-								else if (value.id == 7)
+								else if (playerCommand.id == 7)
 								{
 									commandDefinitionToAdd = GetCommandDefinitionById(2).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
 								else
 								{
-									commandDefinitionToAdd =GetCommandDefinitionById(value.id).Value;
+									commandDefinitionToAdd =GetCommandDefinitionById(playerCommand.id).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
 							}			
 							else
 							{
-								commandDefinitionToAdd = GetCommandDefinitionById(value.id).Value;
+								commandDefinitionToAdd = GetCommandDefinitionById(playerCommand.id).Value;
 								bot.commands.Add(commandDefinitionToAdd);
 							}	
 						}
@@ -470,30 +470,30 @@ public class SingleBattleSelectUnits : MonoBehaviour, IView
 							int chancetoAddBetterCommand = UnityEngine.Random.Range(1, 100);
 							if (chancetoAddBetterCommand > 30 && InAppPurchase.IsPurchased())
 							{
-								if (value.id == 5)
+								if (playerCommand.id == 5)
 								{
 									commandDefinitionToAdd = GetCommandDefinitionById(8).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
-								else if (value.id == 6)
+								else if (playerCommand.id == 6)
 								{
 									commandDefinitionToAdd = GetCommandDefinitionById(1).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
-								else if (value.id == 10)
+								else if (playerCommand.id == 10)
 								{
 									commandDefinitionToAdd = GetCommandDefinitionById(6).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
 								else 
 								{
-									commandDefinitionToAdd = GetCommandDefinitionById(value.id).Value;
+									commandDefinitionToAdd = GetCommandDefinitionById(playerCommand.id).Value;
 									bot.commands.Add(commandDefinitionToAdd);
 								}
 							}
 							else
 							{
-								commandDefinitionToAdd = GetCommandDefinitionById(value.id).Value;
+								commandDefinitionToAdd = GetCommandDefinitionById(playerCommand.id).Value;
 								bot.commands.Add(commandDefinitionToAdd);
 							}
 						}
